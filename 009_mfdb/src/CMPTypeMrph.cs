@@ -1,0 +1,341 @@
+using System.IO;
+
+namespace mfdb
+{
+  /// <summary>
+  /// Loads every ending table into mtype in the constructor, so lookups need no further file
+  /// access.
+  /// </summary>
+  public class CMPTypeMrph : CPTypeMrph	{ // тип партикул - используется для оперативной обработки текстов
+		public atype[] mtype;
+
+		public CMPTypeMrph(string fn) : base(fn)
+        		{
+        		int i;
+        		ushort[] hashptrs;
+        		int j,k,l;
+
+            	lock (this) {        		
+            		// fhead.var01 is used as the number of types; mtype[t-1] holds type t.
+            		mtype = new atype[fhead.var01];
+            		for (i=0;i<fhead.var01;i++)
+            			{
+            				mtype[i] = new atype();
+            				mtype[i].qty = this.hashptrs[i].qty;
+            				fp.BaseStream.Seek( this.hashptrs[i].hptr,SeekOrigin.Begin );
+            				mtype[i].part = fp.ReadByte();
+            				// Skips the stored ushort count, because qty is already taken from
+            				// hashptrs.
+            				fp.BaseStream.Seek( 2,SeekOrigin.Current );
+            				hashptrs = new ushort[mtype[i].qty+2];
+            				for (j=0;j<(mtype[i].qty+2);j++)
+            					hashptrs[j] = fp.ReadUInt16();
+            				mtype[i].aflx = new aflex[(int)mtype[i].qty];
+            				for (j=0;j<(int)(mtype[i].qty);j++)
+            					{
+            					mtype[i].aflx[j] = new aflex();
+            					// The offsets give each string's length in chars. The last string
+            					// uses ptrs[j+2], the end offset, since ptrs[j+1] there holds
+            					// another value. The +1 leaves room for the terminating zero.
+            					if (j==(int)(mtype[i].qty-1)) 
+            						mtype[i].aflx[j].flx = new char[hashptrs[j+2]-hashptrs[j]+1];
+            					else
+            						mtype[i].aflx[j].flx = new char[hashptrs[j+1]-hashptrs[j]+1];
+         			  			k=0;
+         			  			while ((mtype[i].aflx[j].flx[k]=fp.ReadChar())!=0)
+         			  				k++;
+            					}
+            				for (j=0,l=(int)mtype[i].qty;j<l;j++)
+            					{
+            				    	mtype[i].aflx[j].flexnum = fp.ReadUInt16();
+            				        	mtype[i].aflx[j].gr = fp.ReadUInt16();
+            				        	mtype[i].aflx[j].f4 = fp.ReadInt32();
+            				        	mtype[i].aflx[j].sgn = fp.ReadByte();
+            					}
+                        	}
+                	}
+                	// Drops the offset table once everything is in memory; the inherited
+                	// file-based methods must not be called after this.
+                	this.hashptrs = null;
+        	}
+
+        	public override void Dispose()
+        		{
+			mtype = null;
+			base.Dispose();
+        		}
+
+        	public override int GetItem( PartClassInfo pc  )
+        	{
+			
+            	// Type numbers outside 1..mtype.Length return 0 instead of throwing.
+            	if ((pc.type<1) || (pc.type>(mtype.Length)))
+                		return 0;
+            	pc.part = mtype[pc.type-1].part;
+            	pc.qty = mtype[pc.type-1].qty;
+            	return pc.type;
+        	}
+
+  		/// <summary>
+  		/// Same search as the base class but over the in-memory table; endings must be sorted in
+  		/// prepcmp/wcscmp order.
+  		/// </summary>
+  		public override int SearchFlex( ref PartClassInfo pc,
+  								        FlexEntry[] flx )
+  		{
+            	int j = 0;
+            	int i,n;
+            	int l,m,o;
+            	char[] fl0 = new char[255];
+            	char[] fl1 = new char[255];
+  			
+            	if ((pc.type<1) || (pc.type>(mtype.Length)))
+                return 0;
+            	prepcmp( fl0,flx[0].flex );
+            	pc.part = mtype[pc.type-1].part;
+            	pc.qty = mtype[pc.type-1].qty;
+            	l=0;
+            	m=pc.qty-1;
+            	while (true)
+            		{
+            	 	if (l>m) break;
+            		n = (l+m)/2;
+  				prepcmp( fl1,mtype[pc.type-1].aflx[n].flx );
+            		o = wcscmp( fl0,fl1 );
+            		if (o>0)
+            			{
+            			l = n+1;
+            			continue;
+            			}
+            		if (o<0)
+            			{
+  					(m) = n-1;
+            			continue;
+            			}
+            		flx[j].flexnum = mtype[pc.type-1].aflx[n].flexnum;
+            		flx[j].gr = mtype[pc.type-1].aflx[n].gr;
+            		flx[j].f4 = mtype[pc.type-1].aflx[n].f4;
+            		flx[j].sgn = mtype[pc.type-1].aflx[n].sgn;
+  			j++;
+            		// Collects equal neighbours on both sides of the hit, as the file-based
+            		// version does.
+            		for (i=n-1;i>=l;i--)
+            			{
+            			prepcmp( fl1,mtype[pc.type-1].aflx[i].flx );
+            			if (wcscmp(fl0,fl1) != 0)
+            				break;
+            			flx[j].flexnum = mtype[pc.type-1].aflx[i].flexnum;
+            			flx[j].gr = mtype[pc.type-1].aflx[i].gr;
+            			flx[j].f4 = mtype[pc.type-1].aflx[i].f4;
+            			flx[j].sgn = mtype[pc.type-1].aflx[i].sgn;
+  				j++;
+            			}
+            		for (i=n+1;i<=m;i++)
+            			{
+            			prepcmp( fl1,mtype[pc.type-1].aflx[i].flx );
+            			if (wcscmp(fl0,fl1) != 0)
+            				break;
+            			flx[j].flexnum = mtype[pc.type-1].aflx[i].flexnum;
+            			flx[j].gr = mtype[pc.type-1].aflx[i].gr;
+            			flx[j].f4 = mtype[pc.type-1].aflx[i].f4;
+            			flx[j].sgn = mtype[pc.type-1].aflx[i].sgn;
+  				j++;
+            			}
+            		break;
+  		    	}
+            	return j;
+  		}
+
+  		/// <summary>
+  		/// Returns only the first matching record whose sgn bit 2 is clear. Unlike the file-based
+  		/// version, matches with the bit set are never written to flx.
+  		/// </summary>
+  		public override int SearchFlexOrf( ref PartClassInfo pc,
+  							      FlexEntry[] flx )
+  		{
+            	int j = 0;
+            	int i,n;
+            	int l,m,o;
+            	char[] fl0 = new char[255];
+           		char[] fl1 = new char[255];
+
+            	if ((pc.type<1) || (pc.type>(mtype.Length)))
+                		return 0;
+            	prepcmp( fl0,flx[0].flex );
+            	pc.part = mtype[pc.type-1].part;
+            	pc.qty = mtype[pc.type-1].qty;
+            	l=0;
+            	m=pc.qty-1;
+            	while (true)
+            		{
+             		if (l>m) break;
+  				n = (l+m)/2;
+  				prepcmp( fl1,mtype[pc.type-1].aflx[n].flx );
+            		o = wcscmp( fl0,fl1 );
+            		if (o>0)
+            			{
+            			l = n+1;
+            			continue;
+            			}
+            		if (o<0)
+            			{
+  					(m) = n-1;
+            			continue;
+            			}
+  				if ((mtype[pc.type-1].aflx[n].sgn&2)==0) {
+            			flx[j].flexnum = mtype[pc.type-1].aflx[n].flexnum;
+            			flx[j].gr = mtype[pc.type-1].aflx[n].gr;
+            			flx[j].f4 = mtype[pc.type-1].aflx[n].f4;
+            			flx[j].sgn = mtype[pc.type-1].aflx[n].sgn;
+  					j++;
+  					return j;
+  				}
+  				for (i=n-1;i>=l;i--)
+  					{
+  					prepcmp( fl1,mtype[pc.type-1].aflx[i].flx );
+  					if (wcscmp(fl0,fl1) != 0)
+  						break;
+  					if ((mtype[pc.type-1].aflx[i].sgn&2) == 0) {
+            				flx[j].flexnum = mtype[pc.type-1].aflx[i].flexnum;
+            				flx[j].gr = mtype[pc.type-1].aflx[i].gr;
+            				flx[j].f4 = mtype[pc.type-1].aflx[i].f4;
+            				flx[j].sgn = mtype[pc.type-1].aflx[i].sgn;
+  						j++;
+  						return j;
+  					}
+  					}
+  					for (i=n+1;i<=m;i++)
+  					{
+  						prepcmp( fl1,mtype[pc.type-1].aflx[i].flx );
+  						if (wcscmp(fl0,fl1) != 0)
+  							break;
+  						if ((mtype[pc.type-1].aflx[i].sgn&2) == 0) {
+            				flx[j].flexnum = mtype[pc.type-1].aflx[i].flexnum;
+            				flx[j].gr = mtype[pc.type-1].aflx[i].gr;
+            				flx[j].f4 = mtype[pc.type-1].aflx[i].f4;
+            				flx[j].sgn = mtype[pc.type-1].aflx[i].sgn;
+  						j++;
+  						return j;
+  					}
+  					}
+  				// If no match has bit 2 clear, the result is 0.
+  				break;
+  			}
+  		    	return j;
+  		}
+
+  		/// <summary>
+  		/// flx must hold qty entries, each with a flex buffer large enough for the ending.
+  		/// </summary>
+  		public override int GetFlex( PartClassInfo pc,
+  								     FlexEntry[] flx )
+  		{
+            	int i,j;
+  			
+				if ((pc.type<1) || (pc.type>(mtype.Length)))
+                		return 0;
+            	pc.part = mtype[pc.type-1].part;
+            	pc.qty = mtype[pc.type-1].qty;
+            	for (i=0;i<pc.qty;i++)
+            		{
+   					j=0;
+					while ((flx[i].flex[j] = mtype[pc.type-1].aflx[i].flx[j])!=0)
+						j++;
+            		flx[i].flexnum = mtype[pc.type-1].aflx[i].flexnum;
+            		flx[i].gr = mtype[pc.type-1].aflx[i].gr;
+            		flx[i].f4 = mtype[pc.type-1].aflx[i].f4;
+            		flx[i].sgn = mtype[pc.type-1].aflx[i].sgn;
+            		}
+  			return 1;
+  		}
+
+  		// получить по флективному номеру
+  		public override int GetFlexNum( ref PartClassInfo pc,FlexEntry flx )
+  		{
+            	int i;
+            	int j=0;
+  			
+                if ((pc.type<1) || (pc.type>(mtype.Length)))
+                		return 0;
+                // Record numbers at or above qty are treated as not found; this assumes numbers
+                // lie in 0..qty-1.
+                if (flx.flexnum >= mtype[pc.type-1].qty)
+                	return 0;
+            	pc.part = mtype[pc.type-1].part;
+            	pc.qty = mtype[pc.type-1].qty;
+            	for (i=0;i<pc.qty;i++)
+            		{
+            		if (mtype[pc.type-1].aflx[i].flexnum == flx.flexnum)
+            			{
+ 					int k=0;
+					while ((flx.flex[k] = mtype[pc.type-1].aflx[i].flx[k])!=0)
+						k++;
+            				flx.flexnum = mtype[pc.type-1].aflx[i].flexnum;
+            				flx.gr = mtype[pc.type-1].aflx[i].gr;
+            				flx.f4 = mtype[pc.type-1].aflx[i].f4;
+            				flx.sgn = mtype[pc.type-1].aflx[i].sgn;
+  					j = 1;
+  					break;
+            			}
+  		    	}
+            	return j;
+  		}
+
+  		// получить то что нужно по грамматическим признакам
+  		public override int GetFlexGram( ref PartClassInfo pc,FlexEntry[] flx  )
+  		{
+		int i;
+		int j=0;
+
+            	if ((pc.type<1) || (pc.type>(mtype.Length)))
+                		return 0;
+            	pc.part = mtype[pc.type-1].part;
+            	pc.qty = mtype[pc.type-1].qty;
+            	for (i=0;i<pc.qty;i++)
+            		{
+            		if (mtype[pc.type-1].aflx[i].gr == flx[0].gr)
+            			{
+ 					int k=0;
+					while ((flx[j].flex[k] = mtype[pc.type-1].aflx[i].flx[k])!=0)
+						k++;
+            				flx[j].flexnum = mtype[pc.type-1].aflx[i].flexnum;
+            				flx[j].gr = mtype[pc.type-1].aflx[i].gr;
+            				flx[j].f4 = mtype[pc.type-1].aflx[i].f4;
+            				flx[j].sgn = mtype[pc.type-1].aflx[i].sgn;
+  					j++;
+            			}
+  		    	}
+            	return j;
+  		}
+
+    		// первое окончание
+    		public override int GetFirstFlex( ref PartClassInfo pc,
+    									      FlexEntry flx )
+    		{
+			int i;
+			int j=0;
+			
+			if ((pc.type<1) || (pc.type>(mtype.Length)))
+                		return 0;
+            		pc.part = mtype[pc.type-1].part;
+            		pc.qty = mtype[pc.type-1].qty;
+            		for (i=0;i<pc.qty;i++)
+            			{
+            			if (mtype[pc.type-1].aflx[i].flexnum == 0)
+            				{
+ 					int k=0;
+					while ((flx.flex[k] = mtype[pc.type-1].aflx[i].flx[k])!=0)
+						k++;
+            					flx.flexnum = mtype[pc.type-1].aflx[i].flexnum;
+            					flx.gr = mtype[pc.type-1].aflx[i].gr;
+            					flx.f4 = mtype[pc.type-1].aflx[i].f4;
+            					flx.sgn = mtype[pc.type-1].aflx[i].sgn;
+  						j = 1;
+  						break;
+            				}
+  			    	}
+  			return j;
+  		}
+}
+
+}

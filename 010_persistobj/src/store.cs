@@ -1,0 +1,58 @@
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Runtime.Serialization.Formatters.Soap;
+
+namespace persistobj {
+  /// <summary>
+  /// A generic storage class
+  /// </summary>
+  /// <typeparam name="T">The type of object you wish to serialize/deserialize</typeparam>
+  public static class store<T> {
+    /// <summary>
+    /// <para>Serializes an object into binary and writes it to a file.</para>
+    /// <para>(This will overwrite your file if it already exists.)</para>
+    /// </summary>
+    /// <param name="obj">The object you want to store.</param>
+    /// <param name="dataFile">The file you want it stored to.</param>
+    public static void BinSaveObj(T obj, string dataFile) {
+      FileStream fs = File.Create(dataFile);
+      BinaryFormatter b = new BinaryFormatter();
+      b.Serialize(fs, obj);
+      fs.Close();
+    }
+    /// <summary>
+    /// <para>Deserializes an object from binary.</para>
+    /// </summary>
+    /// <param name="dataFile">The file you want the object from.</param>
+    public static T BinRestoreObj(string dataFile) {
+      FileStream fs = File.OpenRead(dataFile);
+      BinaryFormatter b = new BinaryFormatter();
+      T result = (T)b.Deserialize(fs);
+      fs.Close();
+      return result;
+    }
+    /// <summary>
+    /// <para>Serializes an object into Soap and writes it to a file.</para>
+    /// <para>(This will overwrite your file if it already exists.)</para>
+    /// </summary>
+    /// <param name="obj">The object you want to store.</param>
+    /// <param name="dataFile">The file you want it stored to.</param>
+    public static void SoapSaveObj(T obj, string dataFile) {
+      FileStream fs = File.Create(dataFile);
+      SoapFormatter b = new SoapFormatter();
+      b.Serialize(fs, obj);
+      fs.Close();
+    }
+    /// <summary>
+    /// <para>Deserializes an object from Soap.</para>
+    /// </summary>
+    /// <param name="dataFile">The file you want the object from.</param>
+    public static T SoapRestoreObj(string dataFile) {
+      FileStream fs = File.OpenRead(dataFile);
+      SoapFormatter b = new SoapFormatter();
+      T result = (T)b.Deserialize(fs);
+      fs.Close();
+      return result;
+    }
+  }
+}
