@@ -62,12 +62,12 @@ namespace fdict
             char[] c = new char[sx.Length + 1];
             // Uses the static refras, so all instances compare with the list opened by the most
             // recent constructor.
-            refras.wcscpy(ref c, sx);
+            refras.CopyChars(ref c, sx);
             refras.prepcmp(a, c);
             c = new char[sy.Length + 1];
-            refras.wcscpy(ref c, sy);
+            refras.CopyChars(ref c, sy);
             refras.prepcmp(b, c);
-            return refras.wcscmp(a, b);
+            return refras.CompareChars(a, b);
         }
 
         public System.Collections.ArrayList getarticteid(int uni)
@@ -130,7 +130,7 @@ namespace fdict
                 {
                     // When the second column type is 10 the article is stored as plain chars with
                     // a trailing extra char; otherwise it is gzip-style bytes holding UTF-16 text.
-                    if (fras.hdb.atype[1] == 10)
+                    if (fras.HashStore.atype[1] == 10)
                         return new string((char[])aa[1], 0, ((char[])aa[1]).Length - 1);
                     UnicodeEncoding enc = new UnicodeEncoding();
                     return new string(enc.GetChars(zgcmpct.gzmdecomp((byte[])aa[1])));

@@ -115,31 +115,31 @@ namespace inflectgenerate
 			gldescript.gldesc.dic dicFlag)
 		{
 			string tword="";
-			mfdb.pcls cls=new mfdb.pcls();
+			mfdb.PartClassInfo cls=new mfdb.PartClassInfo();
 			mfdb.wbpar wb=new mfdb.wbpar();
-			mfdb.pflx flx=new mfdb.pflx();
+			mfdb.PackedFlex flx=new mfdb.PackedFlex();
 
 			string word="";
 			string tflx="";
-			wb.uni=ind;flx.flexnum=0;
+			wb.WordId=ind;flx.flexnum=0;
 			uamrph.getOrderWForm(ref cls,wb,flx);
 
-			word=new String(wb.wbase,0,((mfdb.CFHead)uamrph.wbhobj).wcslen(wb.wbase));
-			tflx=new String(flx.flex,0,((mfdb.CFHead)uamrph.wbhobj).wcslen(flx.flex));
+			word=new String(wb.wbase,0,((mfdb.CFHead)uamrph.WbHash).wcslen(wb.wbase));
+			tflx=new String(flx.flex,0,((mfdb.CFHead)uamrph.WbHash).wcslen(flx.flex));
 			word=word+tflx;
 			string semcomm="";
 			string parcomm="";
 			
 			string transabbr="";
 			
-			if(dicFlag==gldescript.gldesc.dic.tlumacha &&
-				((mfdb.CFHead)mrph.wbhobj).getLangID()==mfdb.TMorph.CLang.ANSI_UKR)
+			if(dicFlag==gldescript.gldesc.dic.TRANSCR_DIC &&
+				((mfdb.CFHead)mrph.WbHash).getLangID()==mfdb.TMorph.CLang.ANSI_UKR)
 			{
-				if(wb.uni==mfdb.TMorph.U_ZVUK_FL || wb.uni==mfdb.TMorph.U_VYHUK_FL ||wb.uni==mfdb.TMorph.U_SPOLUCH_FL ||
-					wb.uni==mfdb.TMorph.U_PRYIMEN_FL)
+				if(wb.WordId==mfdb.TMorph.U_ZVUK_FL || wb.WordId==mfdb.TMorph.U_VYHUK_FL ||wb.WordId==mfdb.TMorph.U_SPOLUCH_FL ||
+					wb.WordId==mfdb.TMorph.U_PRYIMEN_FL)
 				{
 					string outw="";
-					switch(wb.uni)
+					switch(wb.WordId)
 					{
 						case mfdb.TMorph.U_ZVUK_FL://51
 							outw="51.htm";break;
@@ -469,15 +469,15 @@ namespace inflectgenerate
 			}
 			
 			string tword2=wrd;
-			uaccent.putAccent(ref tword2,wb.uni,flx.gr,0,(ushort)wb.part,
-				wb.typeacc,wb.nom);
-			if(dicFlag==gldescript.gldesc.dic.tlumacha)
+			uaccent.putAccent(ref tword2,wb.WordId,flx.GrammarCode,0,(ushort)wb.part,
+				wb.typeacc,wb.Nominal);
+			if(dicFlag==gldescript.gldesc.dic.TRANSCR_DIC)
 			{
 				string trans="";
 				if(wb.part==mfdb.TMorph.P_ABBR)
-					trans=this.getransabbr(wb.uni);
+					trans=this.getransabbr(wb.WordId);
 				if(trans=="")
-					trans=uaccent.TranscrUni(tword2,wb.uni);
+					trans=uaccent.TranscrUni(tword2,wb.WordId);
 
 				tword2=trans;
 			}
@@ -514,14 +514,14 @@ namespace inflectgenerate
 		public void formInflection(ref string blank,ref string rodv,int indx,
 			gldescript.gldesc.dic	dicFlag)
 		{
-			mfdb.wfstr gl=new mfdb.wfstr();
-			mfdb.wfstr glb=new mfdb.wfstr();
-			mfdb.pcls cls=new mfdb.pcls();
+			mfdb.WordForm gl=new mfdb.WordForm();
+			mfdb.WordForm glb=new mfdb.WordForm();
+			mfdb.PartClassInfo cls=new mfdb.PartClassInfo();
 			mfdb.wbpar wb=new mfdb.wbpar();
 			mfdb.wbpar wbt=new mfdb.wbpar();
-			mfdb.pflx flx=new mfdb.pflx();
-			mfdb.pflx flxb=new mfdb.pflx();
-			wb.uni=indx;
+			mfdb.PackedFlex flx=new mfdb.PackedFlex();
+			mfdb.PackedFlex flxb=new mfdb.PackedFlex();
+			wb.WordId=indx;
 			byte homonym=0;
 			int numcommon=0;
 			ushort pregr=0x7fff;
@@ -529,10 +529,10 @@ namespace inflectgenerate
 			string tablename="";
 			string wordall="";
 			uamrph.getOrderWForm(ref cls,wb,flx);
-			if(wb.nom==0)
+			if(wb.Nominal==0)
 			{
-				word=new String(wb.wbase,0,((mfdb.CFHead)uamrph.wbhobj).wcslen(wb.wbase));
-				string tflx=new String(flx.flex,0,((mfdb.CFHead)uamrph.wbhobj).wcslen(flx.flex));
+				word=new String(wb.wbase,0,((mfdb.CFHead)uamrph.WbHash).wcslen(wb.wbase));
+				string tflx=new String(flx.flex,0,((mfdb.CFHead)uamrph.WbHash).wcslen(flx.flex));
 
 				word=word+tflx;
 
@@ -540,14 +540,14 @@ namespace inflectgenerate
 			}
 			else
 			{
-				numcommon=wb.nom;
+				numcommon=wb.Nominal;
 			}
 
 			for(int k=0;k<cls.qty;k++)
 			{
 				flx.flexnum=(ushort)k;
 				uamrph.getOrderWForm(ref cls,wb,flx);
-				if(pregr==flx.gr)
+				if(pregr==flx.GrammarCode)
 				{
 					homonym++;
 				}
@@ -555,31 +555,31 @@ namespace inflectgenerate
 				{
 					homonym=0;
 				}
-				if((flx.sgn & mfdb.TMorph.flx_irareg) <=0)
+				if((flx.Sign & mfdb.TMorph.flx_irareg) <=0)
 				{
-					word=new String(wb.wbase,0,((mfdb.CFHead)uamrph.wbhobj).wcslen(wb.wbase));
-					string tflx=new String(flx.flex,0,((mfdb.CFHead)uamrph.wbhobj).wcslen(flx.flex));
+					word=new String(wb.wbase,0,((mfdb.CFHead)uamrph.WbHash).wcslen(wb.wbase));
+					string tflx=new String(flx.flex,0,((mfdb.CFHead)uamrph.WbHash).wcslen(flx.flex));
 
 					word=word+tflx;
 
-					uaccent.putAccent(ref word,0,flx.gr,homonym,(ushort)wb.part,
+					uaccent.putAccent(ref word,0,flx.GrammarCode,homonym,(ushort)wb.part,
 						wb.typeacc,numcommon);
 
-					if(((mfdb.CFHead)uamrph.wbhobj).fhead.lang_id==mfdb.TMorph.CLang.ANSI_UKR)
+					if(((mfdb.CFHead)uamrph.WbHash).fhead.lang_id==mfdb.TMorph.CLang.ANSI_UKR)
 					{
 						string gram="";
-						if(pregr==flx.gr)
+						if(pregr==flx.GrammarCode)
 							gram=wordall;
 						word=this.setwordmark(word,gram,ref rodv,wb,flx);
 
 					}
-					if(dicFlag==gldescript.gldesc.dic.tlumacha)
+					if(dicFlag==gldescript.gldesc.dic.TRANSCR_DIC)
 					{
-						string stword2=uaccent.TranscrUni(word,wb.uni);
+						string stword2=uaccent.TranscrUni(word,wb.WordId);
 						word=stword2;
 					}
 					
-					if(wordall.Length!=0 && pregr==flx.gr)
+					if(wordall.Length!=0 && pregr==flx.GrammarCode)
 					{
 						wordall=wordall+", ";
 						wordall=wordall+word;
@@ -587,7 +587,7 @@ namespace inflectgenerate
 					}
 					else
 					{
-						if(pregr!=flx.gr && k!=0)
+						if(pregr!=flx.GrammarCode && k!=0)
 						{
 							tablename="Field__"+pregr.ToString()+"_";
 							blank=blank.Replace(tablename,wordall);
@@ -595,7 +595,7 @@ namespace inflectgenerate
 							
 						}
 						wordall=word;
-						pregr=flx.gr;
+						pregr=flx.GrammarCode;
 					}
 
 
@@ -621,10 +621,10 @@ namespace inflectgenerate
 		}
 
 		private string setwordmark(string word,string word2,
-			ref string rodv,mfdb.wbpar wb,mfdb.pflx flx)
+			ref string rodv,mfdb.wbpar wb,mfdb.PackedFlex flx)
 		{
-			if(!(wb.uni == 1768209 || wb.uni == 182675 || wb.uni ==  179547 ||
-				wb.uni == 9549 || wb.uni == 59788 ))
+			if(!(wb.WordId == 1768209 || wb.WordId == 182675 || wb.WordId ==  179547 ||
+				wb.WordId == 9549 || wb.WordId == 59788 ))
 			{
 			switch(wb.part)
 			{
@@ -646,7 +646,7 @@ namespace inflectgenerate
 				case mfdb.TMorph.P_I_SER_L:
 				case mfdb.TMorph.P_I_NAZV:
 				case mfdb.TMorph.P_I_TIRE:
-					if((flx.gr==mfdb.TMorph.frm_I_M || flx.gr==mfdb.TMorph.frm_I_SER) 
+					if((flx.GrammarCode==mfdb.TMorph.frm_I_M || flx.GrammarCode==mfdb.TMorph.frm_I_SER) 
 						&& 
 						!(word2.Contains("на/в") || word2.Contains("на/у") ||
 						word2.Contains(@" на ") || word2.Contains(@" в ") || 
@@ -686,9 +686,9 @@ namespace inflectgenerate
 				case 63:
 				if((!(word2.Contains("на/в") || word2.Contains("на/у") ||
 						word2.Contains(@" на ") || word2.Contains(@" в ") || 
-						word2.Contains(@" у "))) && (flx.gr == mfdb.TMorph.frm_P || flx.gr == mfdb.TMorph.frm_K_KIL 
-						|| flx.gr == mfdb.TMorph.frm_K_POR ||
-						flx.gr == mfdb.TMorph.frm_P_MNOG))
+						word2.Contains(@" у "))) && (flx.GrammarCode == mfdb.TMorph.frm_P || flx.GrammarCode == mfdb.TMorph.frm_K_KIL 
+						|| flx.GrammarCode == mfdb.TMorph.frm_K_POR ||
+						flx.GrammarCode == mfdb.TMorph.frm_P_MNOG))
 				{
 				
 					if(!this.ukrvocal.Contains(word[0].ToString()) 
@@ -708,28 +708,28 @@ namespace inflectgenerate
 				case(mfdb.TMorph.P_M_F1):
 				case(mfdb.TMorph.P_M_F2):
 				case(mfdb.TMorph.P_M_F):
-					if(!(word2.Contains("при ")) && (flx.gr == mfdb.TMorph.frm_I_M || 
-						flx.gr == mfdb.TMorph.frm_I_SER ||flx.gr == 20 || 
-						flx.gr == mfdb.TMorph.frm_F_M_D))
+					if(!(word2.Contains("при ")) && (flx.GrammarCode == mfdb.TMorph.frm_I_M || 
+						flx.GrammarCode == mfdb.TMorph.frm_I_SER ||flx.GrammarCode == 20 || 
+						flx.GrammarCode == mfdb.TMorph.frm_F_M_D))
 					{
 						word="при "+word;
 					}
 					break;
 			}
 			}
-			if((flx.sgn & mfdb.TMorph.flx_jak_1 )>0)
+			if((flx.Sign & mfdb.TMorph.flx_jak_1 )>0)
 			{
 				word="по "+word;
 			}
-			if((flx.sgn & mfdb.TMorph.flx_jak_2)>0)
+			if((flx.Sign & mfdb.TMorph.flx_jak_2)>0)
 			{
 				word="на "+word;
 			}
-			if((flx.sgn & mfdb.TMorph.flx_jak_3)>0)
+			if((flx.Sign & mfdb.TMorph.flx_jak_3)>0)
 			{
 				word="до "+word;
 			}
-			if((flx.sgn & mfdb.TMorph.flx_jak_4)>0)
+			if((flx.Sign & mfdb.TMorph.flx_jak_4)>0)
 			{
 				if(!this.ukrvocal.Contains(word[0].ToString()) 
 					|| word[0]=='Є'||word[0]=='є' 
@@ -744,12 +744,12 @@ namespace inflectgenerate
 					word="в "+word;
 				}
 			}
-			if((flx.sgn & mfdb.TMorph.flx_spor )>0)
+			if((flx.Sign & mfdb.TMorph.flx_spor )>0)
 			{
 				word=word+"*";
 			}
 
-			if(flx.gr==mfdb.TMorph.frm_I_R)
+			if(flx.GrammarCode==mfdb.TMorph.frm_I_R)
 				rodv=word;
 
 			return word;

@@ -49,9 +49,9 @@ namespace lib5
 				if (le.uid != -1)
 				{
 					le.w = dict.ReestrGetWord(le.uid);
-					le.s = dict.existdict(le.uid, gldesc.dic.comp);
-					le.a = dict.existdict(le.uid, gldesc.dic.antonim);
-					le.f = dict.existdict(le.uid, gldesc.dic.fras);
+					le.s = dict.existdict(le.uid, gldesc.dic.SYN_DIC);
+					le.a = dict.existdict(le.uid, gldesc.dic.ANT_DIC);
+					le.f = dict.existdict(le.uid, gldesc.dic.PHRAS_DIC);
 					l.Add(le);
 				}
 			}
@@ -184,19 +184,19 @@ namespace lib5
 				// With singledict false the combined registry is always used and dict is ignored;
 				// an unlisted dict value in single mode leaves id at -1.
 				if(!singledict)
-					mainReestr.getValue(i, ref id);
+					mainReestr.getValue(i, out id);
 				else
 				{
 					switch(dict)
 					{
-						case gldesc.dic.comp:
-							dictsyn.getreestr().getValue(i, ref id);
+						case gldesc.dic.SYN_DIC:
+							dictsyn.getreestr().getValue(i, out id);
 							break;
-						case gldesc.dic.fras:
-							phdict.getreestr().getValue(i, ref id);
+						case gldesc.dic.PHRAS_DIC:
+							phdict.getreestr().getValue(i, out id);
 							break;
-						case gldesc.dic.antonim:
-							dictant.getreestr().getValue(i, ref id);
+						case gldesc.dic.ANT_DIC:
+							dictant.getreestr().getValue(i, out id);
 							break;
 					}
 				}
@@ -218,17 +218,17 @@ namespace lib5
 				id = 0;
 				switch(dict)
 				{
-					case gldesc.dic.all:
-					case gldesc.dic.heaven:
+					case gldesc.dic.INFL_DIC:
+					case gldesc.dic.TRANSCR_DIC:
 						id = (int)mainReestr.GetLen();
 						break;
-					case gldesc.dic.comp:
+					case gldesc.dic.SYN_DIC:
 						id = (int)dictsyn.getreestr().GetLen();
 						break;
-					case gldesc.dic.fras:
+					case gldesc.dic.PHRAS_DIC:
 						id = (int)phdict.getreestr().GetLen();
 						break;
-					case gldesc.dic.antonim:
+					case gldesc.dic.ANT_DIC:
                         id = (int)dictant.getreestr().GetLen();
                         break;
 				}
@@ -243,18 +243,18 @@ namespace lib5
 
 		public string ReestrGetWord(int id)
 		{
-			pcls pc;
-			pc = new pcls();
+			PartClassInfo pc;
+			pc = new PartClassInfo();
 			wbpar pwb = new wbpar();
-			pflx pfx = new pflx();
+			PackedFlex pfx = new PackedFlex();
 
-			pwb.uni = id;
+			pwb.WordId = id;
 			pfx.flexnum = 0;
 			if (mrph.getFirstWForm(ref pc, pwb, pfx) < 0)
 				return "";
-			string s = new string(pwb.wbase, 0, mrph.wbhobj.wcslen(pwb.wbase));
-			s += (pc.type != 0 ? new string(pfx.flex, 0, mrph.wbhobj.wcslen(pfx.flex)) : "");
-			accent.putAccent(ref s, id, pfx.gr, 0, (ushort)pwb.part, pwb.typeacc, pwb.nom);
+			string s = new string(pwb.wbase, 0, mrph.WbHash.wcslen(pwb.wbase));
+			s += (pc.type != 0 ? new string(pfx.flex, 0, mrph.WbHash.wcslen(pfx.flex)) : "");
+			accent.putAccent(ref s, id, pfx.GrammarCode, 0, (ushort)pwb.part, pwb.typeacc, pwb.Nominal);
 			return s;
 		}
 
@@ -291,17 +291,17 @@ namespace lib5
 			if(singledict)
 				switch(d)
 				{
-					case gldesc.dic.all:
-					case gldesc.dic.heaven:
+					case gldesc.dic.INFL_DIC:
+					case gldesc.dic.TRANSCR_DIC:
                         cil = mainReestr;
 						break;
-					case gldesc.dic.comp:
+					case gldesc.dic.SYN_DIC:
 						cil = dictsyn.getreestr();
 						break;
-					case gldesc.dic.fras:
+					case gldesc.dic.PHRAS_DIC:
 						cil = phdict.getreestr();
 						break;
-					case gldesc.dic.antonim:
+					case gldesc.dic.ANT_DIC:
 						cil = dictant.getreestr();
 						break;
 				}
@@ -345,16 +345,16 @@ namespace lib5
 		/// </summary>
 		void eventgetword(object source, COrderList.valeventargs arg)
 		{
-			pcls pc;
-			pc = new pcls();
+			PartClassInfo pc;
+			pc = new PartClassInfo();
 			wbpar pwb = new wbpar();
-			pflx pfx = new pflx();
-			pwb.uni = arg.id;
+			PackedFlex pfx = new PackedFlex();
+			pwb.WordId = arg.id;
 			pfx.flexnum = 0;
 			this.mrph.getFirstWForm(ref pc, pwb, pfx);
-			string s = new string(pwb.wbase, 0, mrph.wbhobj.wcslen(pwb.wbase));
-			s += (pc.type != 0 ? new string(pfx.flex, 0, mrph.wbhobj.wcslen(pfx.flex)) : "");
-			arg.v = s.Replace("'","").Replace("-","").Replace(" ","");
+			string s = new string(pwb.wbase, 0, mrph.WbHash.wcslen(pwb.wbase));
+			s += (pc.type != 0 ? new string(pfx.flex, 0, mrph.WbHash.wcslen(pfx.flex)) : "");
+			arg.Text = s.Replace("'","").Replace("-","").Replace(" ","");
         }
 
 		public bool existdict(int uid, gldesc.dic d)
@@ -364,13 +364,13 @@ namespace lib5
 			dsyn cdict = dictsyn;
 			switch(d)
 			{
-				case gldesc.dic.comp:
+				case gldesc.dic.SYN_DIC:
 					cdict = dictsyn;
 					break;
-				case gldesc.dic.antonim:
+				case gldesc.dic.ANT_DIC:
 					cdict = dictant;
 					break;
-				case gldesc.dic.fras:
+				case gldesc.dic.PHRAS_DIC:
 					return phdict.exist(uid);
 			}
 			return cdict.exist(uid);
@@ -381,13 +381,13 @@ namespace lib5
 			dsyn cdict = dictsyn;
 			switch(d)
 			{
-				case gldesc.dic.comp:
+				case gldesc.dic.SYN_DIC:
 					cdict = dictsyn;
 					break;
-				case gldesc.dic.antonim:
+				case gldesc.dic.ANT_DIC:
 					cdict = dictant;
 					break;
-				case gldesc.dic.fras:
+				case gldesc.dic.PHRAS_DIC:
 					return phrasPrepare(uid, art, fstyle);
 			}
 			StringBuilder sb = new StringBuilder(art);
@@ -582,7 +582,7 @@ namespace lib5
 				int type;
 				CMrphClasses cmc = new CMrphClassesUA(mrph);
 				string t;
-				while((type = tp.GetNextWord(out w, out ofs)) != 0)
+				while((type = tp.GetNextWord(ref w, ref ofs)) != 0)
 				{
 					ms = new morphstr();
 					ms.word = w;
@@ -641,22 +641,22 @@ namespace lib5
 
 		public string getcwf(string w)
 		{
-			wfstr pwf = new wfstr();
-			pcls pc;
-			pc = new pcls();
+			WordForm pwf = new WordForm();
+			PartClassInfo pc;
+			pc = new PartClassInfo();
 			wbpar pwb = new wbpar();
-			pflx pfx = new pflx();
+			PackedFlex pfx = new PackedFlex();
 			ArrayList t = new ArrayList();
-			mrph.wbhobj.wcscpy(ref pwf.wf, w.ToString());
+			mrph.WbHash.CopyChars(ref pwf.WordChars, w.ToString());
 			int wid = mrph.SearchWFormOne(pwf);
 			// An id of 0 or below means the word form was not found, and the result is an empty
 			// string.
 			if(wid > 0)
 			{
-				pwb.uni = wid;
+				pwb.WordId = wid;
 				mrph.getFirstWForm(ref pc, pwb, pfx);
-				string s = new string(pwb.wbase, 0, mrph.wbhobj.wcslen(pwb.wbase));
-				s += new string(pfx.flex, 0, mrph.wbhobj.wcslen(pfx.flex));
+				string s = new string(pwb.wbase, 0, mrph.WbHash.wcslen(pwb.wbase));
+				s += new string(pfx.flex, 0, mrph.WbHash.wcslen(pfx.flex));
 				return s;
 			}
        		return "";
@@ -681,7 +681,7 @@ namespace lib5
 					res[i] = new t_word();
 				int cnt;
 				ArrayList l;
-				while((type = tp.GetNextWord(out word, out ofs)) != 0)
+				while((type = tp.GetNextWord(ref word, ref ofs)) != 0)
 				{
 				  switch(type)
 				  {
@@ -697,17 +697,17 @@ namespace lib5
 								  single_output_text += word;
 							  else if(l.Count > 1)
 							  {
-								  single_output_text += ((t_word)l[0]).wrd + " (";
+								  single_output_text += ((t_word)l[0]).Word + " (";
 								  for(int i = 1;i < l.Count;i++)
 								  {
 									  if(i > 1)
 										  single_output_text += ", ";
-									  single_output_text += ((t_word)l[i]).wrd;
+									  single_output_text += ((t_word)l[i]).Word;
 								  }
 								  single_output_text += ")";
 							  }
 							  else
-								  single_output_text += ((t_word)l[0]).wrd;
+								  single_output_text += ((t_word)l[0]).Word;
 							  break;
 						  }
 					  default:
@@ -739,7 +739,7 @@ namespace lib5
 				l.Add(res[0]);
 				for(int i = 1;i < cnt;i++)
 				{
-					if(comparewordacc(res[i].wrd, l))
+					if(comparewordacc(res[i].Word, l))
 						continue;
 					else
 					  l.Add(res[i]);
@@ -759,7 +759,7 @@ namespace lib5
 			{
 				foreach(t_word v in l)
 				{
-					if(s == v.wrd)
+					if(s == v.Word)
 						return true;
 				}
 				return false;
@@ -791,7 +791,7 @@ namespace lib5
 					res[i] = new t_word();
 				int cnt;
 				ArrayList l;
-				while((type = tp.GetNextWord(out word, out ofs)) != 0)
+				while((type = tp.GetNextWord(ref word, ref ofs)) != 0)
 				{
 					switch(type)
 					{
@@ -808,17 +808,17 @@ namespace lib5
 								single_output_text += word;
 							else if(l.Count > 1)
 							{
-								single_output_text += ((t_word)l[0]).wrd + " (";
+								single_output_text += ((t_word)l[0]).Word + " (";
 								for(int i = 1;i < l.Count;i++)
 								{
 									if(i > 1)
 										single_output_text += ", ";
-									single_output_text += ((t_word)l[i]).wrd;
+									single_output_text += ((t_word)l[i]).Word;
 								}
 								single_output_text += ")";
 							}
 							else
-								single_output_text += ((t_word)l[0]).wrd;
+								single_output_text += ((t_word)l[0]).Word;
 							break;
 						default:
 							single_output_text += word;

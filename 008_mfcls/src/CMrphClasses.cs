@@ -23,23 +23,23 @@ namespace mfcls
 			int num = 0;
 			// The search buffer holds 255 forms, and every slot is allocated so the search can
 			// fill any of them.
-			wfstr[] wr = new wfstr[255];
+			WordForm[] wr = new WordForm[255];
 			int i;
-			for (i = 0; i < 255; i++) wr[i] = new wfstr();
-			pcls item = new pcls();
-			pflx flex = new pflx();
+			for (i = 0; i < 255; i++) wr[i] = new WordForm();
+			PartClassInfo item = new PartClassInfo();
+			PackedFlex flex = new PackedFlex();
 			wbpar wb = new wbpar();
 
-			((CFHead)mrph.wbhobj).wcscpy(ref wr[0].wf, word);
+			((CFHead)mrph.WbHash).CopyChars(ref wr[0].WordChars, word);
 			num = mrph.SearchWForm(wr);
 			if (num > 0)
 			{
 				for (i = 0; i < num; i++)
 				{
-					wb.uni = wr[i].uni;
+					wb.WordId = wr[i].WordId;
 					flex.flexnum = wr[i].flexnum;
 					mrph.getOrderWForm(ref item, wb, flex);
-					cls += GetClass(wb.part, flex.gr, wb.own);
+					cls += GetClass(wb.part, flex.GrammarCode, wb.OwnerCode);
 				}
 			}
 			if (cls == "") cls = "?";

@@ -112,7 +112,7 @@ namespace mfdb
 
 				// The key is upper-cased before hashing, so keys that differ only in case land in
 				// the same bucket.
-				HashStore.ctos(ckey2); // UpperCase로 만들기.
+				HashStore.ToCapLetters(ckey2); // UpperCase로 만들기.
 				hashp = HashStore.chash(ckey2, HashStore.fhead.HashSeed); // 해쉬포인트 얻기.
 			}
 			else // 정수타입
@@ -174,10 +174,10 @@ namespace mfdb
 				if (ktype == 10)
 				{
 					// The stored key is upper-cased as well, so the comparison ignores case.
-					HashStore.wcscpy(ref ckeyDat, (char[])p[HashStore.fhead.index]);
-					HashStore.ctos(ckeyDat);
+					HashStore.CopyChars(ref ckeyDat, (char[])p[HashStore.fhead.index]);
+					HashStore.ToCapLetters(ckeyDat);
 
-					if (HashStore.wcscmp(ckeyDat, ckey2) == 0)
+					if (HashStore.CompareChars(ckeyDat, ckey2) == 0)
 					{
 						indxok[cnt] = j;
 						cnt++;
@@ -227,7 +227,7 @@ namespace mfdb
                 ckey[i] = '\0';
                 ckey2[i] = '\0';
 
-                HashStore.ctos(ckey2); // UpperCase로 만들기.
+                HashStore.ToCapLetters(ckey2); // UpperCase로 만들기.
                 hashp = HashStore.chash(ckey2, HashStore.fhead.HashSeed); // 해쉬포인트 얻기.
             }
             else // 정수타입
@@ -286,10 +286,10 @@ namespace mfdb
 
 				if (ktype == 10)
 				{
-					HashStore.wcscpy(ref ckeyDat, (char[])p[HashStore.fhead.index]);
+					HashStore.CopyChars(ref ckeyDat, (char[])p[HashStore.fhead.index]);
 
 					// The caller's original-case key is compared here, not the upper-cased one.
-					if (HashStore.wcscmp(ckeyDat, ckey) == 0)
+					if (HashStore.CompareChars(ckeyDat, ckey) == 0)
 					{
 						indxok[cnt] = j;
 						cnt++;
@@ -341,7 +341,7 @@ namespace mfdb
 				ckey[i] = '\0';
 				ckey2[i] = '\0';
 
-				HashStore.ctos(ckey2); // UpperCase로 만들기.
+				HashStore.ToCapLetters(ckey2); // UpperCase로 만들기.
 				hashp = HashStore.chash(ckey2, HashStore.fhead.HashSeed); // 해쉬포인트 얻기.
 			}
 			else // 정수타입
@@ -393,10 +393,10 @@ namespace mfdb
 
 				if (ktype == 10)
 				{
-					HashStore.wcscpy(ref ckeyDat, (char[])p[HashStore.fhead.index]);
-					HashStore.ctos(ckeyDat);
+					HashStore.CopyChars(ref ckeyDat, (char[])p[HashStore.fhead.index]);
+					HashStore.ToCapLetters(ckeyDat);
 
-					if (HashStore.wcscmp(ckeyDat, ckey2) == 0)
+					if (HashStore.CompareChars(ckeyDat, ckey2) == 0)
 						return true;
 				}
 				else

@@ -35,10 +35,10 @@ namespace mfdb
 			// bucket.
 			lock(this)
 			{
-				this.rawpointer = new int[fhead.var01][];
-				for (int i = 0; i < fhead.var01; i++)
+				this.rawpointer = new int[fhead.HashSeed][];
+				for (int i = 0; i < fhead.HashSeed; i++)
 				{
-					this.Reader.BaseStream.Seek(this.hashptrs[i].hptr, SeekOrigin.Begin);
+					this.Reader.BaseStream.Seek(this.hashptrs[i].HashPointer, SeekOrigin.Begin);
 					this.rawpointer[i] = new int[this.hashptrs[i].qty];
 					for (int k = 0; k < this.hashptrs[i].qty; k++)
 					{
@@ -74,7 +74,7 @@ namespace mfdb
 			// An out-of-range bucket returns 0, and an empty bucket returns 0 with aptr unchanged.
 			// aptr receives the cached array itself, so any change the caller makes alters the
 			// cache.
-			if ((indx < 0) || (indx >= fhead.var01)) return 0;
+			if ((indx < 0) || (indx >= fhead.HashSeed)) return 0;
 			ushort end = this.hashptrs[indx].qty;
 			if (end > 0)
 				aptr = this.rawpointer[indx];

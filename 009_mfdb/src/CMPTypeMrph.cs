@@ -16,41 +16,41 @@ namespace mfdb
         		int j,k,l;
 
             	lock (this) {        		
-            		// fhead.var01 is used as the number of types; mtype[t-1] holds type t.
-            		mtype = new atype[fhead.var01];
-            		for (i=0;i<fhead.var01;i++)
+            		// fhead.HashSeed is used as the number of types; mtype[t-1] holds type t.
+            		mtype = new atype[fhead.HashSeed];
+            		for (i=0;i<fhead.HashSeed;i++)
             			{
             				mtype[i] = new atype();
             				mtype[i].qty = this.hashptrs[i].qty;
-            				fp.BaseStream.Seek( this.hashptrs[i].hptr,SeekOrigin.Begin );
-            				mtype[i].part = fp.ReadByte();
+            				Reader.BaseStream.Seek( this.hashptrs[i].HashPointer,SeekOrigin.Begin );
+            				mtype[i].part = Reader.ReadByte();
             				// Skips the stored ushort count, because qty is already taken from
             				// hashptrs.
-            				fp.BaseStream.Seek( 2,SeekOrigin.Current );
+            				Reader.BaseStream.Seek( 2,SeekOrigin.Current );
             				hashptrs = new ushort[mtype[i].qty+2];
             				for (j=0;j<(mtype[i].qty+2);j++)
-            					hashptrs[j] = fp.ReadUInt16();
-            				mtype[i].aflx = new aflex[(int)mtype[i].qty];
+            					hashptrs[j] = Reader.ReadUInt16();
+            				mtype[i].FlexEntries = new aflex[(int)mtype[i].qty];
             				for (j=0;j<(int)(mtype[i].qty);j++)
             					{
-            					mtype[i].aflx[j] = new aflex();
+            					mtype[i].FlexEntries[j] = new aflex();
             					// The offsets give each string's length in chars. The last string
             					// uses ptrs[j+2], the end offset, since ptrs[j+1] there holds
             					// another value. The +1 leaves room for the terminating zero.
             					if (j==(int)(mtype[i].qty-1)) 
-            						mtype[i].aflx[j].flx = new char[hashptrs[j+2]-hashptrs[j]+1];
+            						mtype[i].FlexEntries[j].FlexChars = new char[hashptrs[j+2]-hashptrs[j]+1];
             					else
-            						mtype[i].aflx[j].flx = new char[hashptrs[j+1]-hashptrs[j]+1];
+            						mtype[i].FlexEntries[j].FlexChars = new char[hashptrs[j+1]-hashptrs[j]+1];
          			  			k=0;
-         			  			while ((mtype[i].aflx[j].flx[k]=fp.ReadChar())!=0)
+         			  			while ((mtype[i].FlexEntries[j].FlexChars[k]=Reader.ReadChar())!=0)
          			  				k++;
             					}
             				for (j=0,l=(int)mtype[i].qty;j<l;j++)
             					{
-            				    	mtype[i].aflx[j].flexnum = fp.ReadUInt16();
-            				        	mtype[i].aflx[j].gr = fp.ReadUInt16();
-            				        	mtype[i].aflx[j].f4 = fp.ReadInt32();
-            				        	mtype[i].aflx[j].sgn = fp.ReadByte();
+            				    	mtype[i].FlexEntries[j].flexnum = Reader.ReadUInt16();
+            				        	mtype[i].FlexEntries[j].GrammarCode = Reader.ReadUInt16();
+            				        	mtype[i].FlexEntries[j].FlagValue = Reader.ReadInt32();
+            				        	mtype[i].FlexEntries[j].Sign = Reader.ReadByte();
             					}
                         	}
                 	}
@@ -81,7 +81,7 @@ namespace mfdb
   		/// prepcmp/wcscmp order.
   		/// </summary>
   		public override int SearchFlex( ref PartClassInfo pc,
-  								        FlexEntry[] flx )
+  								        PackedFlex[] flx )
   		{
             	int j = 0;
             	int i,n;
@@ -100,8 +100,8 @@ namespace mfdb
             		{
             	 	if (l>m) break;
             		n = (l+m)/2;
-  				prepcmp( fl1,mtype[pc.type-1].aflx[n].flx );
-            		o = wcscmp( fl0,fl1 );
+  				prepcmp( fl1,mtype[pc.type-1].FlexEntries[n].FlexChars );
+            		o = CompareChars( fl0,fl1 );
             		if (o>0)
             			{
             			l = n+1;
@@ -112,33 +112,33 @@ namespace mfdb
   					(m) = n-1;
             			continue;
             			}
-            		flx[j].flexnum = mtype[pc.type-1].aflx[n].flexnum;
-            		flx[j].gr = mtype[pc.type-1].aflx[n].gr;
-            		flx[j].f4 = mtype[pc.type-1].aflx[n].f4;
-            		flx[j].sgn = mtype[pc.type-1].aflx[n].sgn;
+            		flx[j].flexnum = mtype[pc.type-1].FlexEntries[n].flexnum;
+            		flx[j].GrammarCode = mtype[pc.type-1].FlexEntries[n].GrammarCode;
+            		flx[j].FlagValue = mtype[pc.type-1].FlexEntries[n].FlagValue;
+            		flx[j].Sign = mtype[pc.type-1].FlexEntries[n].Sign;
   			j++;
             		// Collects equal neighbours on both sides of the hit, as the file-based
             		// version does.
             		for (i=n-1;i>=l;i--)
             			{
-            			prepcmp( fl1,mtype[pc.type-1].aflx[i].flx );
-            			if (wcscmp(fl0,fl1) != 0)
+            			prepcmp( fl1,mtype[pc.type-1].FlexEntries[i].FlexChars );
+            			if (CompareChars(fl0,fl1) != 0)
             				break;
-            			flx[j].flexnum = mtype[pc.type-1].aflx[i].flexnum;
-            			flx[j].gr = mtype[pc.type-1].aflx[i].gr;
-            			flx[j].f4 = mtype[pc.type-1].aflx[i].f4;
-            			flx[j].sgn = mtype[pc.type-1].aflx[i].sgn;
+            			flx[j].flexnum = mtype[pc.type-1].FlexEntries[i].flexnum;
+            			flx[j].GrammarCode = mtype[pc.type-1].FlexEntries[i].GrammarCode;
+            			flx[j].FlagValue = mtype[pc.type-1].FlexEntries[i].FlagValue;
+            			flx[j].Sign = mtype[pc.type-1].FlexEntries[i].Sign;
   				j++;
             			}
             		for (i=n+1;i<=m;i++)
             			{
-            			prepcmp( fl1,mtype[pc.type-1].aflx[i].flx );
-            			if (wcscmp(fl0,fl1) != 0)
+            			prepcmp( fl1,mtype[pc.type-1].FlexEntries[i].FlexChars );
+            			if (CompareChars(fl0,fl1) != 0)
             				break;
-            			flx[j].flexnum = mtype[pc.type-1].aflx[i].flexnum;
-            			flx[j].gr = mtype[pc.type-1].aflx[i].gr;
-            			flx[j].f4 = mtype[pc.type-1].aflx[i].f4;
-            			flx[j].sgn = mtype[pc.type-1].aflx[i].sgn;
+            			flx[j].flexnum = mtype[pc.type-1].FlexEntries[i].flexnum;
+            			flx[j].GrammarCode = mtype[pc.type-1].FlexEntries[i].GrammarCode;
+            			flx[j].FlagValue = mtype[pc.type-1].FlexEntries[i].FlagValue;
+            			flx[j].Sign = mtype[pc.type-1].FlexEntries[i].Sign;
   				j++;
             			}
             		break;
@@ -151,7 +151,7 @@ namespace mfdb
   		/// version, matches with the bit set are never written to flx.
   		/// </summary>
   		public override int SearchFlexOrf( ref PartClassInfo pc,
-  							      FlexEntry[] flx )
+  							      PackedFlex[] flx )
   		{
             	int j = 0;
             	int i,n;
@@ -170,8 +170,8 @@ namespace mfdb
             		{
              		if (l>m) break;
   				n = (l+m)/2;
-  				prepcmp( fl1,mtype[pc.type-1].aflx[n].flx );
-            		o = wcscmp( fl0,fl1 );
+  				prepcmp( fl1,mtype[pc.type-1].FlexEntries[n].FlexChars );
+            		o = CompareChars( fl0,fl1 );
             		if (o>0)
             			{
             			l = n+1;
@@ -182,38 +182,38 @@ namespace mfdb
   					(m) = n-1;
             			continue;
             			}
-  				if ((mtype[pc.type-1].aflx[n].sgn&2)==0) {
-            			flx[j].flexnum = mtype[pc.type-1].aflx[n].flexnum;
-            			flx[j].gr = mtype[pc.type-1].aflx[n].gr;
-            			flx[j].f4 = mtype[pc.type-1].aflx[n].f4;
-            			flx[j].sgn = mtype[pc.type-1].aflx[n].sgn;
+  				if ((mtype[pc.type-1].FlexEntries[n].Sign&2)==0) {
+            			flx[j].flexnum = mtype[pc.type-1].FlexEntries[n].flexnum;
+            			flx[j].GrammarCode = mtype[pc.type-1].FlexEntries[n].GrammarCode;
+            			flx[j].FlagValue = mtype[pc.type-1].FlexEntries[n].FlagValue;
+            			flx[j].Sign = mtype[pc.type-1].FlexEntries[n].Sign;
   					j++;
   					return j;
   				}
   				for (i=n-1;i>=l;i--)
   					{
-  					prepcmp( fl1,mtype[pc.type-1].aflx[i].flx );
-  					if (wcscmp(fl0,fl1) != 0)
+  					prepcmp( fl1,mtype[pc.type-1].FlexEntries[i].FlexChars );
+  					if (CompareChars(fl0,fl1) != 0)
   						break;
-  					if ((mtype[pc.type-1].aflx[i].sgn&2) == 0) {
-            				flx[j].flexnum = mtype[pc.type-1].aflx[i].flexnum;
-            				flx[j].gr = mtype[pc.type-1].aflx[i].gr;
-            				flx[j].f4 = mtype[pc.type-1].aflx[i].f4;
-            				flx[j].sgn = mtype[pc.type-1].aflx[i].sgn;
+  					if ((mtype[pc.type-1].FlexEntries[i].Sign&2) == 0) {
+            				flx[j].flexnum = mtype[pc.type-1].FlexEntries[i].flexnum;
+            				flx[j].GrammarCode = mtype[pc.type-1].FlexEntries[i].GrammarCode;
+            				flx[j].FlagValue = mtype[pc.type-1].FlexEntries[i].FlagValue;
+            				flx[j].Sign = mtype[pc.type-1].FlexEntries[i].Sign;
   						j++;
   						return j;
   					}
   					}
   					for (i=n+1;i<=m;i++)
   					{
-  						prepcmp( fl1,mtype[pc.type-1].aflx[i].flx );
-  						if (wcscmp(fl0,fl1) != 0)
+  						prepcmp( fl1,mtype[pc.type-1].FlexEntries[i].FlexChars );
+  						if (CompareChars(fl0,fl1) != 0)
   							break;
-  						if ((mtype[pc.type-1].aflx[i].sgn&2) == 0) {
-            				flx[j].flexnum = mtype[pc.type-1].aflx[i].flexnum;
-            				flx[j].gr = mtype[pc.type-1].aflx[i].gr;
-            				flx[j].f4 = mtype[pc.type-1].aflx[i].f4;
-            				flx[j].sgn = mtype[pc.type-1].aflx[i].sgn;
+  						if ((mtype[pc.type-1].FlexEntries[i].Sign&2) == 0) {
+            				flx[j].flexnum = mtype[pc.type-1].FlexEntries[i].flexnum;
+            				flx[j].GrammarCode = mtype[pc.type-1].FlexEntries[i].GrammarCode;
+            				flx[j].FlagValue = mtype[pc.type-1].FlexEntries[i].FlagValue;
+            				flx[j].Sign = mtype[pc.type-1].FlexEntries[i].Sign;
   						j++;
   						return j;
   					}
@@ -228,7 +228,7 @@ namespace mfdb
   		/// flx must hold qty entries, each with a flex buffer large enough for the ending.
   		/// </summary>
   		public override int GetFlex( PartClassInfo pc,
-  								     FlexEntry[] flx )
+  								     PackedFlex[] flx )
   		{
             	int i,j;
   			
@@ -239,18 +239,18 @@ namespace mfdb
             	for (i=0;i<pc.qty;i++)
             		{
    					j=0;
-					while ((flx[i].flex[j] = mtype[pc.type-1].aflx[i].flx[j])!=0)
+					while ((flx[i].flex[j] = mtype[pc.type-1].FlexEntries[i].FlexChars[j])!=0)
 						j++;
-            		flx[i].flexnum = mtype[pc.type-1].aflx[i].flexnum;
-            		flx[i].gr = mtype[pc.type-1].aflx[i].gr;
-            		flx[i].f4 = mtype[pc.type-1].aflx[i].f4;
-            		flx[i].sgn = mtype[pc.type-1].aflx[i].sgn;
+            		flx[i].flexnum = mtype[pc.type-1].FlexEntries[i].flexnum;
+            		flx[i].GrammarCode = mtype[pc.type-1].FlexEntries[i].GrammarCode;
+            		flx[i].FlagValue = mtype[pc.type-1].FlexEntries[i].FlagValue;
+            		flx[i].Sign = mtype[pc.type-1].FlexEntries[i].Sign;
             		}
   			return 1;
   		}
 
   		// получить по флективному номеру
-  		public override int GetFlexNum( ref PartClassInfo pc,FlexEntry flx )
+  		public override int GetFlexNum( ref PartClassInfo pc,PackedFlex flx )
   		{
             	int i;
             	int j=0;
@@ -265,15 +265,15 @@ namespace mfdb
             	pc.qty = mtype[pc.type-1].qty;
             	for (i=0;i<pc.qty;i++)
             		{
-            		if (mtype[pc.type-1].aflx[i].flexnum == flx.flexnum)
+            		if (mtype[pc.type-1].FlexEntries[i].flexnum == flx.flexnum)
             			{
  					int k=0;
-					while ((flx.flex[k] = mtype[pc.type-1].aflx[i].flx[k])!=0)
+					while ((flx.flex[k] = mtype[pc.type-1].FlexEntries[i].FlexChars[k])!=0)
 						k++;
-            				flx.flexnum = mtype[pc.type-1].aflx[i].flexnum;
-            				flx.gr = mtype[pc.type-1].aflx[i].gr;
-            				flx.f4 = mtype[pc.type-1].aflx[i].f4;
-            				flx.sgn = mtype[pc.type-1].aflx[i].sgn;
+            				flx.flexnum = mtype[pc.type-1].FlexEntries[i].flexnum;
+            				flx.GrammarCode = mtype[pc.type-1].FlexEntries[i].GrammarCode;
+            				flx.FlagValue = mtype[pc.type-1].FlexEntries[i].FlagValue;
+            				flx.Sign = mtype[pc.type-1].FlexEntries[i].Sign;
   					j = 1;
   					break;
             			}
@@ -282,7 +282,7 @@ namespace mfdb
   		}
 
   		// получить то что нужно по грамматическим признакам
-  		public override int GetFlexGram( ref PartClassInfo pc,FlexEntry[] flx  )
+  		public override int GetFlexGram( ref PartClassInfo pc,PackedFlex[] flx  )
   		{
 		int i;
 		int j=0;
@@ -293,15 +293,15 @@ namespace mfdb
             	pc.qty = mtype[pc.type-1].qty;
             	for (i=0;i<pc.qty;i++)
             		{
-            		if (mtype[pc.type-1].aflx[i].gr == flx[0].gr)
+            		if (mtype[pc.type-1].FlexEntries[i].GrammarCode == flx[0].GrammarCode)
             			{
  					int k=0;
-					while ((flx[j].flex[k] = mtype[pc.type-1].aflx[i].flx[k])!=0)
+					while ((flx[j].flex[k] = mtype[pc.type-1].FlexEntries[i].FlexChars[k])!=0)
 						k++;
-            				flx[j].flexnum = mtype[pc.type-1].aflx[i].flexnum;
-            				flx[j].gr = mtype[pc.type-1].aflx[i].gr;
-            				flx[j].f4 = mtype[pc.type-1].aflx[i].f4;
-            				flx[j].sgn = mtype[pc.type-1].aflx[i].sgn;
+            				flx[j].flexnum = mtype[pc.type-1].FlexEntries[i].flexnum;
+            				flx[j].GrammarCode = mtype[pc.type-1].FlexEntries[i].GrammarCode;
+            				flx[j].FlagValue = mtype[pc.type-1].FlexEntries[i].FlagValue;
+            				flx[j].Sign = mtype[pc.type-1].FlexEntries[i].Sign;
   					j++;
             			}
   		    	}
@@ -310,7 +310,7 @@ namespace mfdb
 
     		// первое окончание
     		public override int GetFirstFlex( ref PartClassInfo pc,
-    									      FlexEntry flx )
+    									      PackedFlex flx )
     		{
 			int i;
 			int j=0;
@@ -321,15 +321,15 @@ namespace mfdb
             		pc.qty = mtype[pc.type-1].qty;
             		for (i=0;i<pc.qty;i++)
             			{
-            			if (mtype[pc.type-1].aflx[i].flexnum == 0)
+            			if (mtype[pc.type-1].FlexEntries[i].flexnum == 0)
             				{
  					int k=0;
-					while ((flx.flex[k] = mtype[pc.type-1].aflx[i].flx[k])!=0)
+					while ((flx.flex[k] = mtype[pc.type-1].FlexEntries[i].FlexChars[k])!=0)
 						k++;
-            					flx.flexnum = mtype[pc.type-1].aflx[i].flexnum;
-            					flx.gr = mtype[pc.type-1].aflx[i].gr;
-            					flx.f4 = mtype[pc.type-1].aflx[i].f4;
-            					flx.sgn = mtype[pc.type-1].aflx[i].sgn;
+            					flx.flexnum = mtype[pc.type-1].FlexEntries[i].flexnum;
+            					flx.GrammarCode = mtype[pc.type-1].FlexEntries[i].GrammarCode;
+            					flx.FlagValue = mtype[pc.type-1].FlexEntries[i].FlagValue;
+            					flx.Sign = mtype[pc.type-1].FlexEntries[i].Sign;
   						j = 1;
   						break;
             				}

@@ -34,9 +34,9 @@ namespace mfdb
 			if ((indx>=0) && (indx<fhead.tsize))
 				{
 				lock (this) {
-					fp.BaseStream.Seek( fhead.root+indx*6,SeekOrigin.Begin );
-					uni = fp.ReadInt32();
-					v = fp.ReadInt16();					
+					Reader.BaseStream.Seek( fhead.root+indx*6,SeekOrigin.Begin );
+					uni = Reader.ReadInt32();
+					v = Reader.ReadInt16();					
                 	}
                 }
 		return v;
@@ -63,7 +63,7 @@ namespace mfdb
            	string s;
 			int unicod=0;
 
-		   	wcscpy( ref fl1,word );
+		   	CopyChars( ref fl1,word );
 		   	ww = new char[word.Length+1];
 		   	prepcmp( ww,fl1 );
 		   	l=0;
@@ -78,9 +78,9 @@ namespace mfdb
 			 s = onvalevent( unicod );
 			 fl1 = new char[s.Length+1];
 			 fl0 = new char[s.Length+1];	 
-			 wcscpy( ref fl1,s );
+			 CopyChars( ref fl1,s );
 			 prepcmp( fl0,fl1 );
-			 o = wcscmp( ww,fl0 );
+			 o = CompareChars( ww,fl0 );
 			 if (o==0)
   			   {
 			   rs = true;

@@ -23,11 +23,11 @@ namespace mfdb
 		public virtual int GetItem( PartClassInfo pc )
 		{
           lock (this) {
-			fp.BaseStream.Seek( hashptrs[pc.type-1].hptr,SeekOrigin.Begin );
-			pc.part = fp.ReadByte();
-			pc.qty = fp.ReadUInt16();
+			Reader.BaseStream.Seek( hashptrs[pc.type-1].HashPointer,SeekOrigin.Begin );
+			pc.part = Reader.ReadByte();
+			pc.qty = Reader.ReadUInt16();
           }
-			return hashptrs[pc.type-1].hptr;
+			return hashptrs[pc.type-1].HashPointer;
 		}
 
 		/// <summary>
@@ -35,7 +35,7 @@ namespace mfdb
 		/// starting at flx[0]. The array must hold every duplicate of the ending.
 		/// </summary>
 		public virtual int SearchFlex( ref PartClassInfo pc,
-								       FlexEntry[] flx )
+								       PackedFlex[] flx )
 		{
 		int j=0;
 		char[] fl0 = new char[255];
@@ -52,21 +52,21 @@ namespace mfdb
 			prepcmp( fl0,flx[0].flex );
         lock (this) {
     		// Header layout: one part byte, a ushort count, then qty+2 ushort offsets.
-    		fp.BaseStream.Seek( hashptrs[pc.type-1].hptr,SeekOrigin.Begin );
-    		pc.part = fp.ReadByte();
-    		pc.qty = fp.ReadUInt16();
+    		Reader.BaseStream.Seek( hashptrs[pc.type-1].HashPointer,SeekOrigin.Begin );
+    		pc.part = Reader.ReadByte();
+    		pc.qty = Reader.ReadUInt16();
     		ptrs = new ushort[pc.qty+2];
     		for (i=0;i<(pc.qty+2);i++)
-    			ptrs[i] = fp.ReadUInt16();
+    			ptrs[i] = Reader.ReadUInt16();
     		// fpt marks the start of the ending strings; the record block is located relative to
     		// it.
-    		fpt = fp.BaseStream.Position;
+    		fpt = Reader.BaseStream.Position;
     		flxs = new char[pc.qty][];
     		for (i=0;i<pc.qty;i++) {
     			// Each ending is read char by char until a zero char; one longer than 254 chars
     			// would overrun this buffer.
     			flxs[i] = new char[255];
-    			for (k=0;((flxs[i][k]=fp.ReadChar())!=0);k++) ;
+    			for (k=0;((flxs[i][k]=Reader.ReadChar())!=0);k++) ;
     		}
         }
 		//  Binare search
@@ -78,7 +78,7 @@ namespace mfdb
          	if (l>m) break;
 			n = (l+m)/2;
 			prepcmp( fl1,flxs[n] );
-			o = wcscmp( fl0,fl1 );
+			o = CompareChars( fl0,fl1 );
 			if (o>0)
 				{
 				l = n+1;
@@ -93,11 +93,11 @@ namespace mfdb
 			// example, with ptrs[qty+1]=40 and n=3, y = fpt + 80 + 27.
 			y = fpt+ptrs[pc.qty+1]*2+9*n;
             lock (this) {
-    			fp.BaseStream.Seek( y,SeekOrigin.Begin );
-    			flx[j].flexnum = fp.ReadUInt16();
-    			flx[j].gr = fp.ReadUInt16();
-    			flx[j].f4 = fp.ReadInt32();
-    			flx[j].sgn = fp.ReadByte();
+    			Reader.BaseStream.Seek( y,SeekOrigin.Begin );
+    			flx[j].flexnum = Reader.ReadUInt16();
+    			flx[j].GrammarCode = Reader.ReadUInt16();
+    			flx[j].FlagValue = Reader.ReadInt32();
+    			flx[j].Sign = Reader.ReadByte();
             }
 			j++;
 			// Equal endings sit next to each other, so matches are gathered by walking left and
@@ -105,30 +105,30 @@ namespace mfdb
 			for (p=n-1;p>=l;p--)
 				{
 				prepcmp( fl1,flxs[p] );
-				if (wcscmp(fl0,fl1) != 0)
+				if (CompareChars(fl0,fl1) != 0)
 					break;
 				y = fpt+ptrs[pc.qty+1]*2+9*p;
                 lock (this) { 
-    				fp.BaseStream.Seek( y,SeekOrigin.Begin );
-    				flx[j].flexnum = fp.ReadUInt16();
-    				flx[j].gr = fp.ReadUInt16();
-    				flx[j].f4 = fp.ReadInt32();
-    				flx[j].sgn = fp.ReadByte();
+    				Reader.BaseStream.Seek( y,SeekOrigin.Begin );
+    				flx[j].flexnum = Reader.ReadUInt16();
+    				flx[j].GrammarCode = Reader.ReadUInt16();
+    				flx[j].FlagValue = Reader.ReadInt32();
+    				flx[j].Sign = Reader.ReadByte();
                 }
 				j++;
 				}
 			for (p=n+1;p<=m;p++)
 				{
 				prepcmp( fl1,flxs[p] );
-				if (wcscmp(fl0,fl1) != 0)
+				if (CompareChars(fl0,fl1) != 0)
 					break;
                 y = fpt+ptrs[pc.qty+1]*2+9*p;
                 lock (this) {
-    				fp.BaseStream.Seek( y,SeekOrigin.Begin );
-    				flx[j].flexnum = fp.ReadUInt16();
-    				flx[j].gr = fp.ReadUInt16();
-    				flx[j].f4 = fp.ReadInt32();
-    				flx[j].sgn = fp.ReadByte();
+    				Reader.BaseStream.Seek( y,SeekOrigin.Begin );
+    				flx[j].flexnum = Reader.ReadUInt16();
+    				flx[j].GrammarCode = Reader.ReadUInt16();
+    				flx[j].FlagValue = Reader.ReadInt32();
+    				flx[j].Sign = Reader.ReadByte();
                 }
 				j++;
 				};
@@ -142,7 +142,7 @@ namespace mfdb
 		/// returns that single record. Matches with the bit set are kept in flx and counted.
 		/// </summary>
 		public virtual int SearchFlexOrf( ref PartClassInfo pc,
-									      FlexEntry[] flx )
+									      PackedFlex[] flx )
 		{
 		int j=0;
 		char[] fl0 = new char[255];
@@ -157,18 +157,18 @@ namespace mfdb
 				return 0;
 			prepcmp( fl0,flx[0].flex );
             lock (this) {
-    			fp.BaseStream.Seek( hashptrs[pc.type-1].hptr,SeekOrigin.Begin );
-    			pc.part = fp.ReadByte();
-    			pc.qty = fp.ReadUInt16();
+    			Reader.BaseStream.Seek( hashptrs[pc.type-1].HashPointer,SeekOrigin.Begin );
+    			pc.part = Reader.ReadByte();
+    			pc.qty = Reader.ReadUInt16();
     			ptrs = new ushort[pc.qty+2];
     			for (i=0;i<(pc.qty+2);i++)
-    				ptrs[i] = fp.ReadUInt16();
-    			fpt = fp.BaseStream.Position;
+    				ptrs[i] = Reader.ReadUInt16();
+    			fpt = Reader.BaseStream.Position;
     			flxs = new char[pc.qty][];
     			for (i=0;i<pc.qty;i++) {
     				flxs[i] = new char[255];
     				k = 0;
-    				while ((flxs[i][k]=fp.ReadChar()) != 0) {
+    				while ((flxs[i][k]=Reader.ReadChar()) != 0) {
     					k++;
     				}
     			}
@@ -181,7 +181,7 @@ namespace mfdb
              	if (l>m) break;
 				n = (l+m)/2;
 				prepcmp( fl1,flxs[n] );
-				o = wcscmp( fl0,fl1 );
+				o = CompareChars( fl0,fl1 );
 				if (o>0)
 					{
 					l = n+1;
@@ -195,14 +195,14 @@ namespace mfdb
 				y = fpt+ptrs[pc.qty+1]*2+9*n;
                 lock (this) {
 
-    				fp.BaseStream.Seek( y,SeekOrigin.Begin );
-					flx[j].flexnum = fp.ReadUInt16();
-					flx[j].gr = fp.ReadUInt16();
-					flx[j].f4 = fp.ReadInt32();
-					flx[j].sgn = fp.ReadByte();
+    				Reader.BaseStream.Seek( y,SeekOrigin.Begin );
+					flx[j].flexnum = Reader.ReadUInt16();
+					flx[j].GrammarCode = Reader.ReadUInt16();
+					flx[j].FlagValue = Reader.ReadInt32();
+					flx[j].Sign = Reader.ReadByte();
 					// A record with bit 2 clear ends the search at once with the records gathered
 					// so far.
-					if ((flx[j].sgn&2) == 0) {
+					if ((flx[j].Sign&2) == 0) {
 						j++;
 						return j;
 						}
@@ -210,16 +210,16 @@ namespace mfdb
 				for (p=n-1;p>=l;p--)
 					{
 					prepcmp( fl1,flxs[p] );
-					if (wcscmp(fl0,fl1) != 0)
+					if (CompareChars(fl0,fl1) != 0)
 						break;
 					y = fpt+ptrs[pc.qty+1]*2+9*p;
                     lock (this) {
-    					fp.BaseStream.Seek( y,SeekOrigin.Begin );
-						flx[j].flexnum = fp.ReadUInt16();
-						flx[j].gr = fp.ReadUInt16();
-						flx[j].f4 = fp.ReadInt32();
-						flx[j].sgn = fp.ReadByte();
-						if ((flx[j].sgn&2) == 0) {
+    					Reader.BaseStream.Seek( y,SeekOrigin.Begin );
+						flx[j].flexnum = Reader.ReadUInt16();
+						flx[j].GrammarCode = Reader.ReadUInt16();
+						flx[j].FlagValue = Reader.ReadInt32();
+						flx[j].Sign = Reader.ReadByte();
+						if ((flx[j].Sign&2) == 0) {
 							j++;
 							return j;
 							}
@@ -228,16 +228,16 @@ namespace mfdb
 				for (p=n+1;p<=m;p++)
 					{
 					prepcmp( fl1,flxs[p] );
-					if (wcscmp(fl0,fl1) != 0)
+					if (CompareChars(fl0,fl1) != 0)
 						break;
                     y = fpt+ptrs[pc.qty+1]*2+9*p;
                     lock (this) {
-    					fp.BaseStream.Seek( y,SeekOrigin.Begin );
-    					flx[j].flexnum = fp.ReadUInt16();
-    					flx[j].gr = fp.ReadUInt16();
-    					flx[j].f4 = fp.ReadInt32();
-    					flx[j].sgn = fp.ReadByte();
-    					if ((flx[j].sgn&2) == 0) {
+    					Reader.BaseStream.Seek( y,SeekOrigin.Begin );
+    					flx[j].flexnum = Reader.ReadUInt16();
+    					flx[j].GrammarCode = Reader.ReadUInt16();
+    					flx[j].FlagValue = Reader.ReadInt32();
+    					flx[j].Sign = Reader.ReadByte();
+    					if ((flx[j].Sign&2) == 0) {
     						j++;
     						return j;
     						}
@@ -253,38 +253,38 @@ namespace mfdb
 		/// It does not check pc.type and always returns 1.
 		/// </summary>
 		public virtual int GetFlex( PartClassInfo pc,
-								    FlexEntry[] flx )
+								    PackedFlex[] flx )
 		{
 		ushort[] ptrs;
 		int i, j, k;
 		long fpt;
 
     		lock (this) {        
-    			fp.BaseStream.Seek( hashptrs[pc.type-1].hptr,SeekOrigin.Begin );
-    			pc.part = fp.ReadByte();
-    			pc.qty = fp.ReadUInt16();
+    			Reader.BaseStream.Seek( hashptrs[pc.type-1].HashPointer,SeekOrigin.Begin );
+    			pc.part = Reader.ReadByte();
+    			pc.qty = Reader.ReadUInt16();
     			ptrs = new ushort[pc.qty+2];
     			for (i=0;i<(pc.qty+2);i++)
-    				ptrs[i] = fp.ReadUInt16();
-    			fpt = fp.BaseStream.Position;
+    				ptrs[i] = Reader.ReadUInt16();
+    			fpt = Reader.BaseStream.Position;
 	   		    for (i=0;i<pc.qty;i++)
-	    			for (j=0;((flx[i].flex[j]=fp.ReadChar())!=0);j++) ;
+	    			for (j=0;((flx[i].flex[j]=Reader.ReadChar())!=0);j++) ;
     			// Jumps past the string block to the 9-byte records, which are in the same order
     			// as the strings.
-    			fp.BaseStream.Seek( fpt+ptrs[pc.qty+1]*2,SeekOrigin.Begin );
+    			Reader.BaseStream.Seek( fpt+ptrs[pc.qty+1]*2,SeekOrigin.Begin );
 	    		for (k=0;k<pc.qty;k++)
 	    			{
-				    flx[k].flexnum = fp.ReadUInt16();
-				    flx[k].gr = fp.ReadUInt16();
-				    flx[k].f4 = fp.ReadInt32();
-				    flx[k].sgn = fp.ReadByte();
+				    flx[k].flexnum = Reader.ReadUInt16();
+				    flx[k].GrammarCode = Reader.ReadUInt16();
+				    flx[k].FlagValue = Reader.ReadInt32();
+				    flx[k].Sign = Reader.ReadByte();
 			     }
 		    }
 			return 1;
 		}
 
 		// получить по флективному номеру
-		public virtual int GetFlexNum( ref PartClassInfo pc,FlexEntry flx )
+		public virtual int GetFlexNum( ref PartClassInfo pc,PackedFlex flx )
 		{
 		int i,retcode=0;
 		char[][] flxs;
@@ -293,48 +293,48 @@ namespace mfdb
 		short fl;
 
         lock (this) {
-    		fp.BaseStream.Seek( hashptrs[pc.type-1].hptr,SeekOrigin.Begin );
-    		pc.part = fp.ReadByte();
-    		pc.qty = fp.ReadUInt16();
+    		Reader.BaseStream.Seek( hashptrs[pc.type-1].HashPointer,SeekOrigin.Begin );
+    		pc.part = Reader.ReadByte();
+    		pc.qty = Reader.ReadUInt16();
     		ptrs = new ushort[pc.qty+2];
     		for (i=0;i<(pc.qty+2);i++)
-    			ptrs[i] = fp.ReadUInt16();
-    		fpt = fp.BaseStream.Position;
+    			ptrs[i] = Reader.ReadUInt16();
+    		fpt = Reader.BaseStream.Position;
 		
     		flxs = new char[pc.qty][];
     		for (i=0;i<pc.qty;i++)
     			{
     					flxs[i] = new char[255];
     					int j=0;
-         			  while ((flxs[i][j]=fp.ReadChar())!=0)
+         			  while ((flxs[i][j]=Reader.ReadChar())!=0)
     					j++;
     			}
-    		fp.BaseStream.Seek( fpt+ptrs[pc.qty+1]*2,SeekOrigin.Begin );
+    		Reader.BaseStream.Seek( fpt+ptrs[pc.qty+1]*2,SeekOrigin.Begin );
     		for (i=0;i<pc.qty;i++)
     			{
-    				fl = fp.ReadInt16();
+    				fl = Reader.ReadInt16();
     				if (flx.flexnum == fl)
     					{
-    		    			flx.gr = fp.ReadUInt16();
-    		    			flx.f4 = fp.ReadInt32();
-    		    			flx.sgn = fp.ReadByte();          
+    		    			flx.GrammarCode = Reader.ReadUInt16();
+    		    			flx.FlagValue = Reader.ReadInt32();
+    		    			flx.Sign = Reader.ReadByte();          
     						retcode++;
     						break;
     					}
     				// Skips the other 7 bytes of a non-matching record so the next read lands on
     				// the following record's number.
-    				fp.BaseStream.Seek( 7,SeekOrigin.Current );
+    				Reader.BaseStream.Seek( 7,SeekOrigin.Current );
     			}
          }
 				// i still indexes the matched record here, because the loop was left by break.
 				if (retcode > 0)
-					wcscpy( ref flx.flex,flxs[i] );
+					CopyChars( ref flx.flex,flxs[i] );
 
 				return retcode;
 			}
 
 			// получить то что нужно по грамматическим признакам
-		public virtual int GetFlexGram( ref PartClassInfo pc,FlexEntry[] flx  )
+		public virtual int GetFlexGram( ref PartClassInfo pc,PackedFlex[] flx  )
 		{
 		int i,j;
 		int retcode=0,k;
@@ -348,46 +348,46 @@ namespace mfdb
 			// Type 0 clears flx[0] and returns 0, so callers see an empty ending.
 			if (pc.type == 0) {
 				flx[0].flexnum = 0;
-				flx[0].gr = 0;
-				flx[0].f4 = 0;
-				flx[0].sgn = 0;
+				flx[0].GrammarCode = 0;
+				flx[0].FlagValue = 0;
+				flx[0].Sign = 0;
 				flx[0].flex[0] = (char)0;
 				return 0;
 				}
 lock (this) {   		
-    		fp.BaseStream.Seek( hashptrs[pc.type-1].hptr,SeekOrigin.Begin );
-    		pc.part = fp.ReadByte();
-    		pc.qty = fp.ReadUInt16();
+    		Reader.BaseStream.Seek( hashptrs[pc.type-1].HashPointer,SeekOrigin.Begin );
+    		pc.part = Reader.ReadByte();
+    		pc.qty = Reader.ReadUInt16();
     		ptrs = new ushort[pc.qty+2];
     		for (i=0;i<(pc.qty+2);i++)
-    			ptrs[i] = fp.ReadUInt16();
-    		fpt = fp.BaseStream.Position;
+    			ptrs[i] = Reader.ReadUInt16();
+    		fpt = Reader.BaseStream.Position;
     		flxs = new char[pc.qty][];
     		for (i=0;i<pc.qty;i++)
     			{
     				j=0;
                 flxs[i] = new char[255];
-    	         while ((flxs[i][j]=fp.ReadChar())!=0)
+    	         while ((flxs[i][j]=Reader.ReadChar())!=0)
                     j++;
     			}
-    		fp.BaseStream.Seek( fpt+ptrs[pc.qty+1]*2,SeekOrigin.Begin );
+    		Reader.BaseStream.Seek( fpt+ptrs[pc.qty+1]*2,SeekOrigin.Begin );
     		l = 0;
     		fls = new short[100];
     		for (i=0;i<pc.qty;i++)
     			{
-    				recnum = fp.ReadUInt16();
-    				l = fp.ReadUInt16();
-    				if (flx[0].gr != l)
+    				recnum = Reader.ReadUInt16();
+    				l = Reader.ReadUInt16();
+    				if (flx[0].GrammarCode != l)
     				 	{
     						// Skips f4 and sgn (5 bytes) of a record whose gr does not match.
-    						fp.BaseStream.Seek( 5,SeekOrigin.Current );
+    						Reader.BaseStream.Seek( 5,SeekOrigin.Current );
     						continue;
     						}
     				fls[retcode] = (short)i;
     				flx[retcode].flexnum = recnum;
-    				flx[retcode].gr = l;
-    			  	flx[retcode].f4 = fp.ReadInt32();
-			    	flx[retcode].sgn = fp.ReadByte();
+    				flx[retcode].GrammarCode = l;
+    			  	flx[retcode].FlagValue = Reader.ReadInt32();
+			    	flx[retcode].Sign = Reader.ReadByte();
     				retcode++;
     				}
 	            if (retcode == 0) {
@@ -395,20 +395,20 @@ lock (this) {
 			}
 			else {
     			//  сейчас надо собрать все флексии
-    			fp.BaseStream.Seek( fpt,SeekOrigin.Begin );
+    			Reader.BaseStream.Seek( fpt,SeekOrigin.Begin );
     			k = 0;
     			buf = new char[255];
                    for (i=0;i<pc.qty;i++) 
     			{
                        if (i!=fls[k]) {
     						j=0;
-    						while ((buf[j]=fp.ReadChar())!=0)
+    						while ((buf[j]=Reader.ReadChar())!=0)
     							j++;
                               
                             continue;
                        }
                        j=0;
-                       while ((flx[k].flex[j]=fp.ReadChar())!=0)
+                       while ((flx[k].flex[j]=Reader.ReadChar())!=0)
                               j++;
                        k++;
                        // Stops once the last matched ending is read; fls is ascending, so earlier
@@ -422,7 +422,7 @@ lock (this) {
 		}
 
 		// первое окончание
-		public virtual int GetFirstFlex( ref PartClassInfo pc,FlexEntry flx )
+		public virtual int GetFirstFlex( ref PartClassInfo pc,PackedFlex flx )
 		{
 		int i;
 		ushort[]  ptrs;
@@ -430,25 +430,25 @@ lock (this) {
 		long fpt1,fpt;
 		
             lock (this) {
-    			fp.BaseStream.Seek( hashptrs[pc.type-1].hptr,SeekOrigin.Begin );
-    			pc.part = fp.ReadByte();
-    			pc.qty = fp.ReadUInt16();
+    			Reader.BaseStream.Seek( hashptrs[pc.type-1].HashPointer,SeekOrigin.Begin );
+    			pc.part = Reader.ReadByte();
+    			pc.qty = Reader.ReadUInt16();
     			ptrs = new ushort[pc.qty+2];
     			for (i=0;i<(pc.qty+2);i++)
-    				ptrs[i] = fp.ReadUInt16();
+    				ptrs[i] = Reader.ReadUInt16();
     			fi = ptrs[pc.qty];
-    			fpt = fp.BaseStream.Position;
+    			fpt = Reader.BaseStream.Position;
     			fpt1 = fpt + ptrs[fi]*2;
-    			fp.BaseStream.Seek( fpt1,SeekOrigin.Begin );
+    			Reader.BaseStream.Seek( fpt1,SeekOrigin.Begin );
     			i = 0;
-    			while ((flx.flex[i]=fp.ReadChar()) != 0) {
+    			while ((flx.flex[i]=Reader.ReadChar()) != 0) {
     				i++;
     			}
-    			fp.BaseStream.Seek( fpt+ptrs[pc.qty+1]*2+9*ptrs[pc.qty],SeekOrigin.Begin );
-    			flx.flexnum = fp.ReadUInt16();
-    			flx.gr = fp.ReadUInt16();
-    			flx.f4 = fp.ReadInt32();
-    			flx.sgn = fp.ReadByte();
+    			Reader.BaseStream.Seek( fpt+ptrs[pc.qty+1]*2+9*ptrs[pc.qty],SeekOrigin.Begin );
+    			flx.flexnum = Reader.ReadUInt16();
+    			flx.GrammarCode = Reader.ReadUInt16();
+    			flx.FlagValue = Reader.ReadInt32();
+    			flx.Sign = Reader.ReadByte();
             }
 			return 1;
 		}

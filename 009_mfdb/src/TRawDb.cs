@@ -202,7 +202,7 @@ namespace mfdb
 			lock (Reader)
 			{
 				// The stored length counts its own 4 bytes, so r - 4 bytes follow it.
-				Reader.BaseStream.Seek(fhead.var02 + indx, SeekOrigin.Begin);
+				Reader.BaseStream.Seek(fhead.Reserved02 + indx, SeekOrigin.Begin);
 				r = Reader.ReadInt32();
 				aptr = Reader.ReadBytes(r - 4);
 			}
@@ -216,7 +216,7 @@ namespace mfdb
 			{
 				// indx is an offset from var02, not an order number. The Int32 length is skipped,
 				// and the flag byte must be 0 before the fields are read.
-				Reader.BaseStream.Seek(fhead.var02 + indx, SeekOrigin.Begin);
+				Reader.BaseStream.Seek(fhead.Reserved02 + indx, SeekOrigin.Begin);
 				Reader.ReadInt32();
 				n = Reader.ReadByte();
 				if (n != 0x00)
@@ -246,7 +246,7 @@ namespace mfdb
 				// so that the stream lands on field num.
 				if ((num < 0) || (num >= fhead.qty))
 					return 0; //неверный параметр num - поля нет
-				Reader.BaseStream.Seek(fhead.var02 + indx, SeekOrigin.Begin);
+				Reader.BaseStream.Seek(fhead.Reserved02 + indx, SeekOrigin.Begin);
 				Reader.ReadInt32();
 				n = Reader.ReadByte();
 				for (i = 0; i < num; i++)
@@ -264,9 +264,9 @@ namespace mfdb
 			{
 				// indx is an order number mapped through iptr. Returns 1 after appending all qty
 				// fields, or 0 when out of range or when the flag byte is not 0.
-				if ((indx < 0) || ((iptr[indx] + fhead.var02) >= fhead.tsize))
+				if ((indx < 0) || ((iptr[indx] + fhead.Reserved02) >= fhead.tsize))
 					return 0;
-				Reader.BaseStream.Seek(iptr[indx] + fhead.var02, SeekOrigin.Begin);
+				Reader.BaseStream.Seek(iptr[indx] + fhead.Reserved02, SeekOrigin.Begin);
 				Reader.ReadInt32();
 				n = Reader.ReadByte();
 				if (n != 0x00)
@@ -293,7 +293,7 @@ namespace mfdb
 					return 0;
 				if ((num < 0) || (num >= fhead.qty))
 					return 0; //неверный параметр num - поля нет
-				Reader.BaseStream.Seek(iptr[indx] + fhead.var02, SeekOrigin.Begin);
+				Reader.BaseStream.Seek(iptr[indx] + fhead.Reserved02, SeekOrigin.Begin);
 				Reader.ReadInt32();
 				n = Reader.ReadByte();
 				if (n != 0x00)
@@ -352,7 +352,7 @@ namespace mfdb
 			byte n;
 			lock (mr)
 			{
-				mr.BaseStream.Seek(fhead.var02 + indx, SeekOrigin.Begin);
+				mr.BaseStream.Seek(fhead.Reserved02 + indx, SeekOrigin.Begin);
 				mr.ReadInt32();
 				n = mr.ReadByte();
 				if (n != 0x00)
@@ -377,9 +377,9 @@ namespace mfdb
 				// The order number is mapped to a record offset before the range check, because
 				// that check compares the offset.
 				indx2 = this.getorder(indx);
-				if ((indx < 0) || ((indx2 + fhead.var02) >= fhead.tsize))
+				if ((indx < 0) || ((indx2 + fhead.Reserved02) >= fhead.tsize))
 					return 0;
-				mr.BaseStream.Seek(indx2 + fhead.var02, SeekOrigin.Begin);
+				mr.BaseStream.Seek(indx2 + fhead.Reserved02, SeekOrigin.Begin);
 				mr.ReadInt32();
 				n = mr.ReadByte();
 				if (n != 0x00)

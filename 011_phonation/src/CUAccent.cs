@@ -149,7 +149,7 @@ namespace phonation {
             // the accent-type table; the mapping depends on the table's language (1049 Russian,
             // 1058 Ukrainian), and grammemes not listed pass through unchanged.
             if (part == 35) {
-                switch (((CFHead)atype.rdb).getLangID()) {
+                switch (((CFHead)atype.RawStore).getLangID()) {
                     case 1049:// Русский
                         switch (gram0) {
                             case 14:
@@ -394,34 +394,34 @@ namespace phonation {
             int p_r0 = 0;
             // Buffer for search results; SearchWForm is given 255 slots, so the count of readings
             // is taken to stay within that.
-            wfstr[] wf = new wfstr[255];
+            WordForm[] wf = new WordForm[255];
             int j;
             for (j = 0; j < 255; j++) {
-                wf[j] = new wfstr();
+                wf[j] = new WordForm();
             }
-            pcls akpcl = new pcls();
+            PartClassInfo akpcl = new PartClassInfo();
 
 
-            pflx flx = new pflx();
+            PackedFlex flx = new PackedFlex();
             wbpar pp = new wbpar();
 
-            ((CFHead)(this.mrph.wbhobj)).wcscpy(ref wf[0].wf, str.ToString());
+            ((CFHead)(this.mrph.WbHash)).CopyChars(ref wf[0].WordChars, str.ToString());
             p_r0 = mrph.SearchWForm(wf);
             if (p_r0 > 0) {
                 string wrd; int k;
                 for (int i = 0; i < p_r0; i++) {
                     wrd = str;
-                    pp.uni = wf[i].uni;
+                    pp.WordId = wf[i].WordId;
                     flx.flexnum = wf[i].flexnum;
                     this.mrph.getOrderWForm(ref akpcl, pp, flx);
 
                     byte nbgram = 0;
                     short flind = (short)flx.flexnum;
-                    ushort gram = flx.gr;
-                    int uni_ind = pp.uni;
+                    ushort gram = flx.GrammarCode;
+                    int uni_ind = pp.WordId;
                     byte part = pp.part;
                     short actype = pp.typeacc;
-                    int accent = pp.nom;
+                    int accent = pp.Nominal;
                     // For parts of speech below 70, counts the earlier flexion entries with the
                     // same grammeme. That count becomes ingram and selects among homonymous rows
                     // in the accent table.
@@ -432,7 +432,7 @@ namespace phonation {
                             k = this.mrph.getOrderWForm(ref akpcl, pp, flx);
                             // Stops at the first flexion whose grammeme differs, when the lookup
                             // fails, or when index 0 has been passed.
-                            while ((gram == flx.gr) && k > 0) {
+                            while ((gram == flx.GrammarCode) && k > 0) {
                                 nbgram++; flind--;
                                 if (flind < 0) {
                                     break;
@@ -442,19 +442,19 @@ namespace phonation {
                             }
                         }
                         putAccent(ref wrd, uni_ind, gram, nbgram, part, actype, accent);
-                        res[i].wrd = wrd;
+                        res[i].Word = wrd;
                     }
                     else {
                         if (pp.part == 79) {//Aббревиатура
                             putAccent(ref wrd, uni_ind, gram, nbgram, part, actype, accent);
-                            res[i].wrd = wrd;
+                            res[i].Word = wrd;
                         }
                         else {
                             putAccent(ref wrd, uni_ind, gram, nbgram, part, actype, accent);
-                            res[i].wrd = wrd;
+                            res[i].Word = wrd;
                         }
                     }
-                    res[i].gr = gram; res[i].part = part; res[i].uni = uni_ind;
+                    res[i].GrammarCode = gram; res[i].part = part; res[i].WordId = uni_ind;
 
                 } /*forw*/
 
@@ -476,28 +476,28 @@ namespace phonation {
 
             int flexparam;
             int j;
-            wfstr[] wf = new wfstr[255];
+            WordForm[] wf = new WordForm[255];
             for (j = 0; j < 255; j++) {
-                wf[j] = new wfstr();
+                wf[j] = new WordForm();
             }
 
-            pcls akpcl = new pcls();
+            PartClassInfo akpcl = new PartClassInfo();
 
             System.Collections.ArrayList[] ak = null;
             System.Collections.ArrayList td = null;
             int[] ai = null;
 
-            pflx flx = new pflx();
+            PackedFlex flx = new PackedFlex();
             wbpar pp = new wbpar();
 
-            ((CFHead)(this.mrph.wbhobj)).wcscpy(ref wf[0].wf, str.ToString());
+            ((CFHead)(this.mrph.WbHash)).CopyChars(ref wf[0].WordChars, str.ToString());
             p_r0 = mrph.SearchWForm(wf);
             if (p_r0 > 0) {
 
                 for (int i = 0; i < p_r0; i++) {
                     string wrd;
                     wrd = str;
-                    pp.uni = wf[i].uni;
+                    pp.WordId = wf[i].WordId;
                     flx.flexnum = wf[i].flexnum;
                     this.mrph.getOrderWForm(ref akpcl, pp, flx);
 
@@ -507,7 +507,7 @@ namespace phonation {
                     transcr_flex[0] = transcr_flex[1] = transcr_flex[2] = transcr_flex[3] = transcr_flex[4] = 0;
 
                     if (acminor != null) {
-                        flexparam = acminor.searchParam(pp.uni, ref ak, ref ai);
+                        flexparam = acminor.searchParam(pp.WordId, ref ak, ref ai);
                     }
 
                     if (flexparam > 0) {
@@ -523,7 +523,7 @@ namespace phonation {
                     transcr_flex[5] = transcr_flex[6] = 0;
                     flexparam = 0;
                     if (tirreg != null) {
-                        flexparam = tirreg.searchParam(pp.uni, ref ak, ref ai);
+                        flexparam = tirreg.searchParam(pp.WordId, ref ak, ref ai);
                     }
                     if (flexparam > 0) {
                         // Columns 1..2 of the irregular-stress row fill slots 5 and 6.
@@ -533,17 +533,17 @@ namespace phonation {
                     }
                     byte nbgram = 0;
                     short flind = (short)flx.flexnum;
-                    ushort gram = flx.gr;
-                    int uni_ind = pp.uni;
+                    ushort gram = flx.GrammarCode;
+                    int uni_ind = pp.WordId;
                     byte part = pp.part;
                     short actype = pp.typeacc;
-                    int accent = pp.nom;
+                    int accent = pp.Nominal;
                     if (pp.part < 70) {
                         flind--;
                         if (flind >= 0) {
                             flx.flexnum = (ushort)flind;
                             flexparam = this.mrph.getOrderWForm(ref akpcl, pp, flx);
-                            while ((gram == flx.gr) && flexparam > 0) {
+                            while ((gram == flx.GrammarCode) && flexparam > 0) {
                                 nbgram++; flind--;
                                 if (flind < 0) {
                                     break;
@@ -553,24 +553,24 @@ namespace phonation {
                             }
                         }
                         putAccent(ref wrd, uni_ind, gram, nbgram, part, actype, accent);
-                        res[i].wrd = wrd;
+                        res[i].Word = wrd;
                         // Transcription overwrites the stressed form stored just above, so the
                         // result holds the transcription.
-                        transcr.Transcribe(wrd, out res[i].wrd, transcr_flex);
+                        transcr.Transcribe(wrd, out res[i].Word, transcr_flex);
                     }
                     else {
                         // For abbreviations (part 79) the word is stressed but not transcribed.
                         if (pp.part == 79) {//Aббревиатура
                             putAccent(ref wrd, uni_ind, gram, nbgram, part, actype, accent);
-                            res[i].wrd = wrd;
+                            res[i].Word = wrd;
                         }
                         else {
                             putAccent(ref wrd, uni_ind, gram, nbgram, part, actype, accent);
-                            res[i].wrd = wrd;
-                            transcr.Transcribe(wrd, out res[i].wrd, transcr_flex);
+                            res[i].Word = wrd;
+                            transcr.Transcribe(wrd, out res[i].Word, transcr_flex);
                         }
                     }
-                    res[i].gr = gram; res[i].part = part; res[i].uni = uni_ind;
+                    res[i].GrammarCode = gram; res[i].part = part; res[i].WordId = uni_ind;
                 } /*forw*/
 
                 return p_r0;

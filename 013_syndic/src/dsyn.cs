@@ -92,7 +92,7 @@ namespace syndic
                     {
                         // Field type 10 means the text is stored as a plain char array; any other
                         // type is treated as compressed bytes.
-                        if (syn.hdb.atype[1] == 10)
+                        if (syn.HashStore.atype[1] == 10)
                         {
                             // The last char of the stored array is dropped, so an array of 6 chars
                             // gives a 5-char string.
