@@ -54,7 +54,7 @@ namespace mfdb
 		// 1-14 (seven cases singular, then plural); adjective tables 1-24 (six cases for each of
 		// masculine, feminine, neuter and plural); surnames 1-21.
 		public const int frm_I = 14, frm_I_R = 2, frm_I_M = 6, frm_I_SER = 13, frm_P = 24,
-			frm_K_KIL = 6, frm_K_POR = 12, frm_P_MNOG = 18, frm_Z = 6, frm_C = 18, frm_F = 21,
+			frm_K_KIL = 6, frm_K_POR = 12, frm_P_MNOG = 18, frm_Z = 6, frm_C = 24, frm_F = 21,
 			frm_F_M_D = 27, frm_D = 26, frm_D_S = 18;
 
 		// Bits of PackedFlex.Sign; flx_irareg marks a rare form that tables and SearchFlexOrf skip.
