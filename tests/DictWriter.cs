@@ -81,10 +81,10 @@ public static class DictWriter
 	}
 
 	/// <summary>
-	/// A record file (name.rdb) and its index over column key (name.hdb); text keys are hashed in
-	/// capitals, as CDataIndex looks them up.
+	/// A record file (path.rdb) and its index over column key (index.hdb, or path.hdb); text keys
+	/// are hashed in capitals, as CDataIndex looks them up.
 	/// </summary>
-	public static void Table(string path, byte[] types, ushort key, int seed, IEnumerable<object[]> rows)
+	public static void Table(string path, byte[] types, ushort key, int seed, IEnumerable<object[]> rows, string index = null)
 	{
 		var data = new BinaryWriter(new MemoryStream(), Encoding.Unicode);
 		var offsets = new List<int>();
@@ -105,7 +105,7 @@ public static class DictWriter
 		byte[] body = ((MemoryStream)data.BaseStream).ToArray();
 		int start = HeaderSize(types);
 		System.IO.File.WriteAllBytes(path + ".rdb", File(RecordSign, start + body.Length - offsets.Count * 4, offsets.Count, 0, start, types, key, body));
-		System.IO.File.WriteAllBytes(path + ".hdb", HashFile(IndexSign, types, key,
+		System.IO.File.WriteAllBytes((index ?? path) + ".hdb", HashFile(IndexSign, types, key,
 			buckets.Select(b => new KeyValuePair<int, byte[]>(b.Count, Ints(b))).ToList()));
 	}
 

@@ -112,6 +112,49 @@ public static class SampleDictionary
 			new object[] { 1005, 6, 127, 0, 0, 0 } });
 		DictWriter.Table(Path.Combine(acc, "uatirreg"), new byte[] { 5, 1, 1 }, 0, TableSeed, new[] {
 			new object[] { 1003, 0, 0 } });
+		WriteDictionaries(dir);
+	}
+
+	/// <summary>
+	/// Synonyms (articles as text), antonyms (articles compressed with zgcmpct) and phraseology.
+	/// </summary>
+	public static void WriteDictionaries(string dir)
+	{
+		var syn = new[] {
+			new object[] { 1001, 1, "<b>ха\u0301та</b>, буди\u0301нок, дім" },
+			new object[] { 1001, 2, "<b>ха\u0301та</b>, хати\u0301на, халу\u0301па <i>(зневажл.)</i>" },
+			new object[] { 1004, 3, "<b>нови\u0301й</b>, сві\u0301жий, суча\u0301сний" } };
+		var ant = new[] { new object[] { 1004, 1, "<b>нови\u0301й</b> — стари\u0301й" } };
+		foreach (var kind in new[] { new { Name = "syn", Rows = syn, Text = true }, new { Name = "ant", Rows = ant, Text = false } })
+		{
+			string d = Path.Combine(dir, kind.Name);
+			Directory.CreateDirectory(d);
+			// word to article ids, and the articles by id
+			DictWriter.Table(Path.Combine(d, "di" + kind.Name), new byte[] { 5, 5 }, 0, TableSeed,
+				kind.Rows.Select(r => new object[] { r[0], r[1] }), Path.Combine(d, "duni" + kind.Name));
+			DictWriter.Table(Path.Combine(d, "a" + kind.Name), new byte[] { 5, (byte)(kind.Text ? 10 : 9) }, 0, TableSeed,
+				kind.Rows.Select(r => new object[] { r[1], kind.Text ? r[2] : cmpct.zgcmpct.gzmcomp(Encoding.Unicode.GetBytes((string)r[2])) }),
+				Path.Combine(d, "ai" + kind.Name));
+			DictWriter.OrderList(Path.Combine(d, kind.Name + "list.lst"), Register(kind.Rows.Select(r => (int)r[0])));
+		}
+
+		string f = Path.Combine(dir, "fras");
+		Directory.CreateDirectory(f);
+		// phrase id, text (a double quote after a stressed vowel), word count, article id, sort, WordId
+		DictWriter.Table(Path.Combine(f, "ifras"), new byte[] { 5, 10, 1, 5, 5, 5 }, 5, TableSeed, new[] {
+			new object[] { 1, "моя\" ха\"та скра\"ю", (sbyte)3, 11, 1, 1001 },
+			new object[] { 2, "вино\"сити смі\"ття з ха\"ти", (sbyte)4, 12, 2, 1001 } });
+		// article id, text, word count
+		DictWriter.Table(Path.Combine(f, "fras"), new byte[] { 5, 10, 1 }, 0, TableSeed, new[] {
+			new object[] { 11, "<b>Моя\u0301 ха\u0301та скра\u0301ю</b> — мене це не стосується.", (sbyte)3 },
+			new object[] { 12, "<b>Вино\u0301сити смі\u0301ття з ха\u0301ти</b> — розповідати про чужі сварки.", (sbyte)4 } });
+		DictWriter.OrderList(Path.Combine(f, "fraslist.lst"), Register(new[] { 1001 }));
+	}
+
+	/// <summary>Distinct WordIds in the order COrderList.Search compares their lemmas.</summary>
+	static IList<int> Register(IEnumerable<int> ids)
+	{
+		return Words.Where(w => ids.Contains(w.Id)).OrderBy(w => DictWriter.SortKey(Lemma(w)), StringComparer.Ordinal).Select(w => w.Id).ToList();
 	}
 
 	static byte[] Bytes(Action<BinaryWriter> write)
