@@ -9,7 +9,7 @@ public static class Repo
 	{
 		get
 		{
-			string d = AppDomain.CurrentDomain.BaseDirectory;
+			string d = Path.GetDirectoryName(typeof(Repo).Assembly.Location);
 			while (!File.Exists(Path.Combine(d, "dict.slnx"))) d = Path.GetDirectoryName(d);
 			return Path.Combine(d, "dictionary") + Path.DirectorySeparatorChar;
 		}

@@ -8,6 +8,7 @@ using System.Drawing;
 using System.Collections;
 using System.Windows.Forms;
 using System.IO;
+using mfdb;
 
 namespace dict
 {
@@ -252,7 +253,6 @@ namespace dict
 
         private void toolStrip1_Resize(object sender, System.EventArgs e)
         {
-            toolStrip1.Width = this.Width - 5;
             // The combo takes the width left after the button and twice the scrollbar width.
             SearchCombo.Width = this.Width - sok.Width - GVar.VerticalScrollBarWidth * 2;
         }

@@ -517,5 +517,13 @@ namespace mfdb
 		///Время
 		/// < /summary> 
 		public static System.DateTime dtime;
+		/// < summary>
+		///Поиск и страницы по реестру выбранного словаря, а не по общему
+		/// < /summary>
+		public static bool singledict;
+		/// < summary>
+		///Ширина вертикальной полосы прокрутки
+		/// < /summary>
+		public static int VerticalScrollBarWidth;
 	}
 }

@@ -1,0 +1,149 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using System.Threading;
+using System.Windows.Forms;
+using dict;
+using Xunit;
+
+/// <summary>Runs test code on one UI thread with a message loop, as the client runs.</summary>
+static class Ui
+{
+	static Control host;
+
+	static void Start()
+	{
+		if (host != null) return;
+		var ready = new ManualResetEvent(false);
+		var t = new Thread(() => { host = new Control(); host.CreateControl(); var h = host.Handle; ready.Set(); Application.Run(); });
+		t.SetApartmentState(ApartmentState.STA);
+		t.IsBackground = true;
+		t.Start();
+		ready.WaitOne();
+	}
+
+	public static void Run(Action a)
+	{
+		Exception err = null;
+		Start();
+		host.Invoke((MethodInvoker)(() => { try { a(); } catch (Exception e) { err = e; } }));
+		if (err != null) throw new Exception("on the UI thread", err);
+	}
+
+	public static void Pump(int ms)
+	{
+		for (int i = 0; i < ms / 20; i++) { Run(Application.DoEvents); Thread.Sleep(20); }
+	}
+}
+
+/// <summary>Records the calls made to dictlib through a transparent proxy and passes them on.</summary>
+class Recorder : RealProxy
+{
+	readonly lib5.dictlib target;
+	public readonly List<string> Calls = new List<string>();
+	public Recorder(lib5.dictlib target) : base(typeof(lib5.dictlib)) { this.target = target; }
+	public override IMessage Invoke(IMessage msg)
+	{
+		var call = (IMethodCallMessage)msg;
+		Calls.Add(call.MethodName + "(" + string.Join(",", call.InArgs) + ")");
+		return RemotingServices.ExecuteMessage(target, call);
+	}
+}
+
+// Jobs 2, 3 and 5 of shared/JOBS.md: the client's lookup, phrase window and settings.
+[Collection("client")]
+public class ClientTests : IClassFixture<DictlibFixture>
+{
+	readonly lib5.dictlib local;
+	public ClientTests(DictlibFixture f)
+	{
+		local = f.Dict;
+		mainform.settingsFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".dat");
+	}
+
+	static object Field(object o, string name)
+	{
+		return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+	}
+
+	[Fact]
+	public void PhraseologyLookupOpensThePhraseWindow()
+	{
+		mainform.dict5 = local;
+		Ui.Run(() =>
+		{
+			var f = new mainform();
+			f.Show();
+			f.kinds.SelectedIndex = (int)gldescript.gldesc.dic.PHRAS_DIC;
+			f.search.Text = "дуб"; // no phraseologisms: nothing opens
+			f.lookup();
+			Assert.Null(f.phras);
+			f.search.Text = "хата";
+			f.lookup();
+			Assert.True(f.phras.Visible);
+			Assert.Equal(new[] { "вино́сити смі́ття з ха́ти", "моя́ ха́та скра́ю" },
+				f.phras.phraseology.Cast<fdict.phrasdict.phraseology>().Select(p => p.phras));
+			Assert.Equal(2, f.phras.list.VirtualListSize);
+			Assert.False(f.phrasVisible.Visible);
+			f.Close();
+		});
+	}
+
+	[Fact]
+	public void PhraseWindowSearchesSelectsAndHides()
+	{
+		var rec = new Recorder(local);
+		mainform.dict5 = (lib5.dictlib)rec.GetTransparentProxy();
+		Ui.Run(() =>
+		{
+			var f = new mainform();
+			f.Show();
+			ArrayList list;
+			local.phrasPrepare(1001, out list);
+			var v = new ViewPhras { phraseology = list };
+			f.phras = v;
+			v.Show(f);
+			((ToolStripComboBox)Field(v, "SearchCombo")).Text = "моя хата";
+			((ToolStripButton)Field(v, "sok")).PerformClick();
+			Assert.Equal(new[] { 1 }, v.list.SelectedIndices.Cast<int>());
+			Assert.Contains("getpharticle(11,3,dict.css,False)", rec.Calls);
+			v.Close(); // the user closes it: it hides
+			Assert.False(v.IsDisposed);
+			Assert.False(v.Visible);
+			Assert.True(f.phrasVisible.Visible);
+			f.phrasVisible.PerformClick();
+			Assert.True(v.Visible);
+			Assert.False(f.phrasVisible.Visible);
+			f.Close();
+		});
+	}
+
+	[Fact]
+	public void SettingsSavedAtCloseComeBackAtTheNextStart()
+	{
+		mainform.dict5 = local;
+		Ui.Run(() =>
+		{
+			var f = new mainform();
+			Assert.Equal(10f, mainform.perobj.listSize); // no file yet: defaults
+			mainform.perobj.fontFamily = "DejaVu Serif";
+			mainform.perobj.listSize = 14;
+			mainform.perobj.opacity = 80;
+			f.Show();
+			f.Close();
+			mainform.perobj = null;
+			f = new mainform();
+			Assert.Equal("DejaVu Serif", mainform.perobj.fontFamily);
+			Assert.Equal(14f, mainform.perobj.listSize);
+			Assert.Equal(80, mainform.perobj.opacity);
+			f.Dispose();
+		});
+		File.Delete(mainform.settingsFile);
+	}
+}
