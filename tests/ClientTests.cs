@@ -146,4 +146,49 @@ public class ClientTests : IClassFixture<DictlibFixture>
 		});
 		File.Delete(mainform.settingsFile);
 	}
+
+	static void Xdotool(string args)
+	{
+		System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("xdotool", args) { UseShellExecute = false }).WaitForExit();
+	}
+
+	// Job 4: Ctrl held with C pressed twice, read from the X keyboard through stubs/winapi.cs.
+	[Fact]
+	public void CtrlWithCPressedTwiceIsIntercepted()
+	{
+		KeyIntercept ki = null;
+		int raised = 0;
+		Ui.Run(() => { ki = new KeyIntercept(); ki.Intercepted += (s, e) => raised++; });
+		Action<string> step = keys => { Xdotool(keys); Ui.Run(ki.TryIntercept); Ui.Run(() => { }); };
+		foreach (string k in new[] { "keydown ctrl", "keydown c", "keyup c", "keydown c", "keyup c" }) step(k);
+		Assert.Equal(1, raised);
+		foreach (string k in new[] { "keyup ctrl", "keydown ctrl", "keydown c", "keyup c", "keyup ctrl" }) step(k);
+		Assert.Equal(1, raised); // a single C does not
+		Assert.Empty((System.Collections.Generic.List<int>)Field(ki, "Sequence")); // both keys up: cleared
+	}
+
+	[Fact]
+	public void HotkeyLooksUpTheClipboardsWord()
+	{
+		mainform.dict5 = local;
+		mainform f = null;
+		Ui.Run(() =>
+		{
+			f = new mainform();
+			f.Show();
+			f.kinds.SelectedIndex = (int)gldescript.gldesc.dic.PHRAS_DIC;
+			Clipboard.SetText("хата");
+		});
+		foreach (string k in new[] { "keydown ctrl", "keydown c", "keyup c", "keydown c", "keyup c", "keyup ctrl" })
+		{
+			Xdotool(k);
+			Thread.Sleep(150); // the window polls every 50 ms
+		}
+		Ui.Run(() =>
+		{
+			Assert.Equal("хата", f.search.Text);
+			Assert.Equal(2, f.phras.phraseology.Count);
+			f.Close();
+		});
+	}
 }
