@@ -35,11 +35,6 @@ static class Ui
 		host.Invoke((MethodInvoker)(() => { try { a(); } catch (Exception e) { err = e; } }));
 		if (err != null) throw new Exception("on the UI thread", err);
 	}
-
-	public static void Pump(int ms)
-	{
-		for (int i = 0; i < ms / 20; i++) { Run(Application.DoEvents); Thread.Sleep(20); }
-	}
 }
 
 /// <summary>Records the calls made to dictlib through a transparent proxy and passes them on.</summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using Xunit;
 
@@ -24,7 +25,7 @@ public class LibraryTests
 		byte[] packed = cmpct.zgcmpct.gzmcomp(data);
 		byte[] back = cmpct.zgcmpct.gzmdecomp(packed);
 		Assert.Equal(data.Length + 100, back.Length);
-		Assert.Equal(data, back.AsSpanPrefix(data.Length));
+		Assert.Equal(data, back.Take(data.Length));
 		byte[] longer = new byte[packed.Length + 4]; // a wrong size stored after the intact data
 		packed.CopyTo(longer, 0);
 		longer[longer.Length - 4] = 1;
@@ -110,15 +111,5 @@ public class LibraryTests
 		persistobj.store<System.Collections.Hashtable>.SoapSaveObj(obj, path);
 		Assert.Equal("Arial", persistobj.store<System.Collections.Hashtable>.SoapRestoreObj(path)["fontFamily"]);
 		File.Delete(path);
-	}
-}
-
-static class ArrayExt
-{
-	public static byte[] AsSpanPrefix(this byte[] a, int n)
-	{
-		byte[] r = new byte[n];
-		Array.Copy(a, r, n);
-		return r;
 	}
 }
