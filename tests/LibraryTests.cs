@@ -67,7 +67,7 @@ public class LibraryTests
 	}
 
 	[Fact]
-	public void SchemaValidationReportsInvalidAndMalformedDocuments()
+	public void SchemaValidationPassesValidAndReportsInvalidAndMalformedDocuments()
 	{
 		string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
 		Directory.CreateDirectory(dir);
@@ -76,10 +76,14 @@ public class LibraryTests
 			"' elementFormDefault='qualified'><xs:element name='word' type='xs:int'/></xs:schema>");
 		File.WriteAllText(Path.Combine(dir, "bad.xml"), "<word xmlns='" + ns + "'>п'ять</word>");
 		File.WriteAllText(Path.Combine(dir, "broken.xml"), "<word xmlns='" + ns + "'>5</wor>");
+		File.WriteAllText(Path.Combine(dir, "good.xml"), "<word xmlns='" + ns + "'>5</word>");
 		string report = "";
+		Assert.True(Analyze.Xvalid.validTxt(Path.Combine(dir, "good.xml"), xsd, ref report));
+		Assert.EndsWith("Validation finished successful", report);
 		Assert.False(Analyze.Xvalid.validTxt(Path.Combine(dir, "bad.xml"), xsd, ref report));
 		Assert.StartsWith(Path.Combine(dir, "bad.xml"), report);
 		Assert.Contains("Validation error", report);
+		Assert.Contains(", Рядок:1,", report);
 		Assert.EndsWith("Validation finished fail", report);
 		Assert.False(Analyze.Xvalid.validTxt(Path.Combine(dir, "broken.xml"), xsd, ref report));
 		Assert.Contains("XmlException: ", report);

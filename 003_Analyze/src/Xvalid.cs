@@ -61,9 +61,6 @@ namespace Analyze
 				
 				//создаем "проверяющий" XML-текст
 				Reader = new XmlValidatingReader((XmlReader)txtReader);
-				// A null resolver stops the reader from loading external entities or DTDs
-				// referenced by the document.
-				Reader.XmlResolver = null;
 				//добавление схемы (документа с описанием правил проверки) в Reader
 				Reader.Schemas.Add(schemeCollection);
 				
