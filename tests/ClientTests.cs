@@ -68,9 +68,32 @@ public class ClientTests : IClassFixture<DictlibFixture>
 	}
 
 	[Fact]
-	public void PhraseologyLookupOpensThePhraseWindow()
+	public void LookupAsksForThePageOfTheChosenKind()
 	{
-		mainform.dict5 = local;
+		var rec = new Recorder(local);
+		mainform.dict5 = (lib5.dictlib)rec.GetTransparentProxy();
+		Ui.Run(() =>
+		{
+			var f = new mainform();
+			f.search.Text = "хата";
+			f.lookup();
+			Assert.Contains("GenerateWPar(хата,1001,dict.css,INFL_DIC)", rec.Calls);
+			f.kinds.SelectedIndex = (int)gldescript.gldesc.dic.SYN_DIC;
+			f.lookup();
+			Assert.Contains("DictPrepare(1001,,dict.css,SYN_DIC,False)", rec.Calls);
+			rec.Calls.Clear();
+			f.search.Text = "слон"; // not in the list: no page is asked for
+			f.lookup();
+			Assert.Equal(new[] { "SearchWord" }, rec.Calls.Select(c => c.Split('(')[0]));
+			f.Dispose();
+		});
+	}
+
+	[Fact]
+	public void PhraseologyLookupOpensThePhraseWindowAndItsLinksShowArticles()
+	{
+		var rec = new Recorder(local);
+		mainform.dict5 = (lib5.dictlib)rec.GetTransparentProxy();
 		Ui.Run(() =>
 		{
 			var f = new mainform();
@@ -86,6 +109,11 @@ public class ClientTests : IClassFixture<DictlibFixture>
 				f.phras.phraseology.Cast<fdict.phrasdict.phraseology>().Select(p => p.phras));
 			Assert.Equal(2, f.phras.list.VirtualListSize);
 			Assert.False(f.phrasVisible.Visible);
+			var nav = new WebBrowserNavigatingEventArgs(new Uri("app:12"), "");
+			f.web_Navigating(mainform.web, nav); // a phraseologism clicked in the page
+			Assert.True(nav.Cancel);
+			Assert.Contains("getpharticle(12,4,dict.css,False)", rec.Calls);
+			Assert.Equal(new[] { 0 }, f.phras.list.SelectedIndices.Cast<int>());
 			f.Close();
 		});
 	}

@@ -121,6 +121,7 @@ namespace dict
 			// 
 			web.Dock = System.Windows.Forms.DockStyle.Fill;
 			web.Name = "web";
+			web.Navigating += new System.Windows.Forms.WebBrowserNavigatingEventHandler(this.web_Navigating);
 			// 
 			// mainform
 			// 
@@ -200,6 +201,24 @@ namespace dict
 		{
 			phras.Visible = true;
 			phrasVisible.Visible = false;
+		}
+
+		/// <summary>
+		/// The phraseology page links each phraseologism as app:&lt;aid&gt;; following one selects it in
+		/// the phrase window, whose selection handler shows its article.
+		/// </summary>
+		internal void web_Navigating(object sender, WebBrowserNavigatingEventArgs e)
+		{
+			if (e.Url.Scheme != "app") return;
+			e.Cancel = true;
+			int aid = int.Parse(e.Url.AbsolutePath);
+			for (int i = 0; i < phras.phraseology.Count; i++)
+				if (((fdict.phrasdict.phraseology)phras.phraseology[i]).aid == aid)
+				{
+					phras.list.Items[i].Selected = false;
+					phras.list.Items[i].Selected = true;
+					phras.list.EnsureVisible(i);
+				}
 		}
 
 		private void keyTimer_Tick(object sender, EventArgs e)
