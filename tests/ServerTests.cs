@@ -18,6 +18,9 @@ public class ServerTests
 		var config = new XmlDocument();
 		config.Load(Path.Combine(root, "014_servdictparam", "App.config"));
 		int port = int.Parse(config.SelectSingleNode("//channel").Attributes["port"].Value);
+		bool taken = true; // the answers must come from the server this test starts
+		try { new TcpClient("127.0.0.1", port).Close(); } catch (SocketException) { taken = false; }
+		Assert.False(taken, "something already listens on port " + port + "; stop it before this test");
 		var server = Process.Start(new ProcessStartInfo("bash", Path.Combine(root, "014_servdictparam", "start.sh")) { UseShellExecute = false });
 		try
 		{

@@ -33,36 +33,106 @@ namespace mfdb
 		/// </summary>
 		public CDataIndex WbNullIndex;
 
-		public class CLang { public const int ANSI_UKR = 1058; }
+		public class CLang
+		{
+			public const int ANSI_UKR = 1058;
+		}
 
 		// Parts of speech as CMrphClassesUA reads them; parts up to P_MIN_NEIM inflect.
-		public const int P_I_F = 5, P_I_F_L = 6, P_I_M = 7, P_I_M_L = 8, P_K_POR = 9, P_D_P = 10,
-			P_P = 11, P_D_P_PRIS = 12, P_I_SER = 13, P_I_MNOG_A = 14, P_Z = 15, P_P_MNOG = 17,
-			P_K_TYPE1 = 18, P_K_TYPE2 = 19, P_K_KIL = 20, P_I_M_F = 21, P_I_M_SER_L = 22,
-			P_I_F_SER_L = 23, P_I_F_M_L = 24, P_P_ST = 25, P_I_MNOG_A_FL = 27, P_P_NAI_ST = 28,
-			P_P_PRIS = 29, P_I_NAZV = 30, P_I_TIRE = 31, P_M_F1 = 32, P_M_F2 = 33, P_M_F = 34,
-			P_D_S = 35, P_D_N = 36, P_D_NS = 37, P_I_M_F_o = 38, P_I_F_M_o = 39, P_I_M_SER = 40,
-			P_I_F_SER = 41, P_I_SER_L = 55, P_Z_P = 64, P_MIN_NEIM = 69;
-		public const int P_PRISL = 71, P_CHASTKA = 72, P_SPOLUCH = 73, P_VYHUK = 74, P_PRYIMEN = 75,
-			P_VSTAVNE = 76, P_PRYIMEN_PRYSUD = 77, P_NEZMINNE = 78, P_ABBR = 79, P_SPOLUKA = 80,
-			P_D_P_S = 81, P_ZAIM_CHASTKA = 82, P_SPOLUCH_CHASTKA = 83, P_PRYSLIV_CHASTKA = 84,
-			P_K_PRYIMEN = 85, P_I_PRYIMEN = 86, P_PRYSLIV_CHASTKY = 87, P_ZAIM_PRYIMEN = 88,
-			P_D_P_S_CHASTKA = 89, P_PRYSLIV_ZAIM = 90, P_SPOLUCH_ZAIM = 91,
-			P_SPOLUCH_ZAIM_PARTYC = 92, P_PRYSLIV_ECV = 93, P_SPOLUCH_ECV = 94;
+		public const int P_I_F = 5;
+		public const int P_I_F_L = 6;
+		public const int P_I_M = 7;
+		public const int P_I_M_L = 8;
+		public const int P_K_POR = 9;
+		public const int P_D_P = 10;
+		public const int P_P = 11;
+		public const int P_D_P_PRIS = 12;
+		public const int P_I_SER = 13;
+		public const int P_I_MNOG_A = 14;
+		public const int P_Z = 15;
+		public const int P_P_MNOG = 17;
+		public const int P_K_TYPE1 = 18;
+		public const int P_K_TYPE2 = 19;
+		public const int P_K_KIL = 20;
+		public const int P_I_M_F = 21;
+		public const int P_I_M_SER_L = 22;
+		public const int P_I_F_SER_L = 23;
+		public const int P_I_F_M_L = 24;
+		public const int P_P_ST = 25;
+		public const int P_I_MNOG_A_FL = 27;
+		public const int P_P_NAI_ST = 28;
+		public const int P_P_PRIS = 29;
+		public const int P_I_NAZV = 30;
+		public const int P_I_TIRE = 31;
+		public const int P_M_F1 = 32;
+		public const int P_M_F2 = 33;
+		public const int P_M_F = 34;
+		public const int P_D_S = 35;
+		public const int P_D_N = 36;
+		public const int P_D_NS = 37;
+		public const int P_I_M_F_o = 38;
+		public const int P_I_F_M_o = 39;
+		public const int P_I_M_SER = 40;
+		public const int P_I_F_SER = 41;
+		public const int P_I_SER_L = 55;
+		public const int P_Z_P = 64;
+		public const int P_MIN_NEIM = 69;
+		public const int P_PRISL = 71;
+		public const int P_CHASTKA = 72;
+		public const int P_SPOLUCH = 73;
+		public const int P_VYHUK = 74;
+		public const int P_PRYIMEN = 75;
+		public const int P_VSTAVNE = 76;
+		public const int P_PRYIMEN_PRYSUD = 77;
+		public const int P_NEZMINNE = 78;
+		public const int P_ABBR = 79;
+		public const int P_SPOLUKA = 80;
+		public const int P_D_P_S = 81;
+		public const int P_ZAIM_CHASTKA = 82;
+		public const int P_SPOLUCH_CHASTKA = 83;
+		public const int P_PRYSLIV_CHASTKA = 84;
+		public const int P_K_PRYIMEN = 85;
+		public const int P_I_PRYIMEN = 86;
+		public const int P_PRYSLIV_CHASTKY = 87;
+		public const int P_ZAIM_PRYIMEN = 88;
+		public const int P_D_P_S_CHASTKA = 89;
+		public const int P_PRYSLIV_ZAIM = 90;
+		public const int P_SPOLUCH_ZAIM = 91;
+		public const int P_SPOLUCH_ZAIM_PARTYC = 92;
+		public const int P_PRYSLIV_ECV = 93;
+		public const int P_SPOLUCH_ECV = 94;
 
 		// Grammeme codes: the count of each table's fields, and the codes read by name. Nouns
 		// 1-14 (seven cases singular, then plural); adjective tables 1-24 (six cases for each of
 		// masculine, feminine, neuter and plural); surnames 1-21.
-		public const int frm_I = 14, frm_I_R = 2, frm_I_M = 6, frm_I_SER = 13, frm_P = 24,
-			frm_K_KIL = 6, frm_K_POR = 12, frm_P_MNOG = 18, frm_Z = 6, frm_C = 24, frm_F = 21,
-			frm_F_M_D = 27, frm_D = 26, frm_D_S = 18;
+		public const int frm_I = 14;
+		public const int frm_I_R = 2;
+		public const int frm_I_M = 6;
+		public const int frm_I_SER = 13;
+		public const int frm_P = 24;
+		public const int frm_K_KIL = 6;
+		public const int frm_K_POR = 12;
+		public const int frm_P_MNOG = 18;
+		public const int frm_Z = 6;
+		public const int frm_C = 24;
+		public const int frm_F = 21;
+		public const int frm_F_M_D = 27;
+		public const int frm_D = 26;
+		public const int frm_D_S = 18;
 
 		// Bits of PackedFlex.Sign; flx_irareg marks a rare form that tables and SearchFlexOrf skip.
-		public const int flx_irareg = 2, flx_jak_1 = 4, flx_jak_2 = 8, flx_jak_3 = 16, flx_jak_4 = 32,
-			flx_spor = 64;
+		public const int flx_irareg = 2;
+		public const int flx_jak_1 = 4;
+		public const int flx_jak_2 = 8;
+		public const int flx_jak_3 = 16;
+		public const int flx_jak_4 = 32;
+		public const int flx_spor = 64;
 
 		// WordIds of the function-word entries that have their own transcription pages.
-		public const int U_ZVUK_FL = 51, U_VYHUK_FL = 52, U_SPOLUCH_FL = 54, U_PRYIMEN_FL = 56;
+		public const int U_ZVUK_FL = 51;
+		public const int U_VYHUK_FL = 52;
+		public const int U_SPOLUCH_FL = 54;
+		public const int U_PRYIMEN_FL = 56;
 
 
 		/// < summary >  	
