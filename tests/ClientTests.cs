@@ -114,6 +114,9 @@ public class ClientTests : IClassFixture<DictlibFixture>
 			Assert.True(nav.Cancel);
 			Assert.Contains("getpharticle(12,4,dict.css,False)", rec.Calls);
 			Assert.Equal(new[] { 0 }, f.phras.list.SelectedIndices.Cast<int>());
+			f.web_Navigating(mainform.web, new WebBrowserNavigatingEventArgs(new Uri("app:11"), ""));
+			Assert.Equal(new[] { 1 }, f.phras.list.SelectedIndices.Cast<int>());
+			Assert.Contains("getpharticle(11,3,dict.css,False)", rec.Calls);
 			f.Close();
 		});
 	}
@@ -136,6 +139,14 @@ public class ClientTests : IClassFixture<DictlibFixture>
 			((ToolStripButton)Field(v, "sok")).PerformClick();
 			Assert.Equal(new[] { 1 }, v.list.SelectedIndices.Cast<int>());
 			Assert.Contains("getpharticle(11,3,dict.css,False)", rec.Calls);
+			var keyUp = v.GetType().GetMethod("SearchCombo_KeyUp", BindingFlags.NonPublic | BindingFlags.Instance);
+			foreach (string word in new[] { "вино", "моя" }) // Return in the combo: no dialog catches a fault
+			{
+				((ToolStripComboBox)Field(v, "SearchCombo")).Text = word;
+				keyUp.Invoke(v, new object[] { null, new KeyEventArgs(Keys.Return) });
+			}
+			Assert.Equal(new[] { 1 }, v.list.SelectedIndices.Cast<int>());
+			Assert.True(rec.Calls.FindLastIndex(c => c.StartsWith("getpharticle(11,")) > rec.Calls.FindIndex(c => c.StartsWith("getpharticle(12,")));
 			v.Close(); // the user closes it: it hides
 			Assert.False(v.IsDisposed);
 			Assert.False(v.Visible);

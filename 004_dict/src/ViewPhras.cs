@@ -205,9 +205,9 @@ namespace dict
 
 				int nn;
 				nn=phsearch(SearchCombo.Text);
-				// Deselecting first means selecting always raises ItemSelectionChanged, even for
-				// an already selected row, so the article reloads.
-				list.Items[nn].Selected=false;
+				// Clearing the selection first means selecting always raises ItemSelectionChanged,
+				// even for an already selected row, so the article reloads.
+				list.SelectedIndices.Clear();
 				list.Items[nn].Selected=true;
 				list.EnsureVisible(nn);
 				SearchCombo.Select(0,SearchCombo.Text.Length);
@@ -261,7 +261,7 @@ namespace dict
         {
             int nn;
             nn = phsearch(SearchCombo.Text);
-            list.Items[nn].Selected = false;
+            list.SelectedIndices.Clear();
             list.Items[nn].Selected = true;
             list.EnsureVisible(nn);
         }
@@ -277,7 +277,7 @@ namespace dict
             {
                 int index = this.SearchCombo.FindStringExact(this.SearchCombo.Text);
                 if (index < 0) this.SearchCombo.Items.Insert(0, this.SearchCombo.Text);
-                list.Items[nn].Selected = false;
+                list.SelectedIndices.Clear();
                 list.Items[nn].Selected = true;
                 SearchCombo.Select(0, SearchCombo.Text.Length);
             }

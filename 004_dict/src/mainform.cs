@@ -215,7 +215,7 @@ namespace dict
 			for (int i = 0; i < phras.phraseology.Count; i++)
 				if (((fdict.phrasdict.phraseology)phras.phraseology[i]).aid == aid)
 				{
-					phras.list.Items[i].Selected = false;
+					phras.list.SelectedIndices.Clear();
 					phras.list.Items[i].Selected = true;
 					phras.list.EnsureVisible(i);
 				}
