@@ -114,6 +114,12 @@ public class LibraryTests
 		Assert.Equal(12, persistobj.store<System.Collections.Hashtable>.BinRestoreObj(path)["listSize"]);
 		persistobj.store<System.Collections.Hashtable>.SoapSaveObj(obj, path);
 		Assert.Equal("Arial", persistobj.store<System.Collections.Hashtable>.SoapRestoreObj(path)["fontFamily"]);
+		// a file that holds another type is refused before that type is rebuilt
+		var other = new System.Collections.Specialized.StringCollection { "Arial" };
+		persistobj.store<System.Collections.Specialized.StringCollection>.BinSaveObj(other, path);
+		Assert.Throws<System.Runtime.Serialization.SerializationException>(() => persistobj.store<System.Collections.Hashtable>.BinRestoreObj(path));
+		persistobj.store<System.Collections.Specialized.StringCollection>.SoapSaveObj(other, path);
+		Assert.Throws<System.Runtime.Serialization.SerializationException>(() => persistobj.store<System.Collections.Hashtable>.SoapRestoreObj(path));
 		File.Delete(path);
 	}
 }
