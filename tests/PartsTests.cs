@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using mfdb;
 using Xunit;
 
@@ -17,6 +19,11 @@ public class PartsTests
 	}
 
 	static string Text(TMorph m, char[] s) { return new string(s, 0, m.WbHash.wcslen(s)); }
+
+	static object Call(object o, string method, params object[] args)
+	{
+		return o.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
+	}
 
 	[Fact]
 	public void MorphologySearchesAgreeInEveryMemoryVariant()
@@ -85,6 +92,21 @@ public class PartsTests
 		Assert.Throws<InvalidCastException>(() => acc.existkey(3)); // an int for an int16 column
 		Assert.Equal(0, acc.HashStore.getPointer(ref hit, -1));
 		acc.Dispose();
+		// signed and unsigned key columns compare with the signedness they are stored with
+		string t = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+		var keys = new[] { new object[] { (sbyte)-3, 4000000000u } };
+		DictWriter.Table(t, new byte[] { 1, 6 }, 0, 3, keys);
+		var ix8 = new CDataIndex(t + ".rdb", t + ".hdb", 0);
+		Assert.Equal(1, ix8.searchParam((sbyte)-3, ref rows, ref hit));
+		ix8.Dispose();
+		DictWriter.Table(t, new byte[] { 1, 6 }, 1, 3, keys);
+		var ix32 = new CDataIndex(t + ".rdb", t + ".hdb", 0);
+		Assert.True(ix32.existkey(4000000000u));
+		ix32.Dispose();
+		File.Delete(t + ".rdb"); File.Delete(t + ".hdb");
+		// a file of another kind is refused when it opens
+		Assert.Throws<InvalidDataException>(() => new CRawDB(D + "mrph\\wscomm.hdb"));
+		Assert.Throws<InvalidDataException>(() => new CMHashDB(D + "mrph\\wscomm.rdb"));
 	}
 
 	[Fact]
@@ -118,6 +140,17 @@ public class PartsTests
 			rdb.readData(rec, 0);
 			Assert.Equal(1002, rec[0]);
 			Assert.Equal("Р. в.: $\0", new string((char[])rec[3]));
+			rec.Clear();
+			Assert.Equal(1, rdb.readOf(rec, 1)); // by order number
+			Assert.Equal(1001, rec[0]);
+			Assert.Equal(0, rdb.readOf(rec, 2));
+			rec.Clear();
+			Call(rdb, "getField", rec, 0L, (short)3); // past two text fields
+			Call(rdb, "getFieldOf", rec, 1L, (short)1);
+			Assert.Equal(new[] { "Р. в.: $\0", "сільський будинок\0" }, rec.Cast<char[]>().Select(c => new string(c)));
+			var block = new byte[512];
+			Call(rdb, "getBlock", block, 0L);
+			Assert.Equal(1002, BitConverter.ToInt32(block, 1)); // after the flag byte
 			rdb.Dispose();
 		}
 	}

@@ -413,16 +413,15 @@ namespace mfdb
 		}
 
 		/// <summary>
-		/// Unboxes the key value as stored in the record, which is not always the same type
-		/// searchParam casts the caller's key to. For example, type 1 is unboxed as byte here but
-		/// as sbyte there.
+		/// Unboxes the key value as the record reader boxed it, with the signedness searchParam
+		/// gives the caller's key.
 		/// </summary>
 		public void getIKey(object key, ref long r)
 		{
 			switch (ktype)
 			{
 				case 1:
-					r = (byte)key;
+					r = (sbyte)key;
 					break;
 				case 2:
 					r = (byte)key;
@@ -431,19 +430,19 @@ namespace mfdb
 					r = (short)key;
 					break;
 				case 4:
-					r = (short)key;
+					r = (ushort)key;
 					break;
 				case 5:
 					r = (int)key;
 					break;
 				case 6:
-					r = (int)key;
+					r = (uint)key;
 					break;
 				case 7:
 					r = (long)key;
 					break;
 				case 8:
-					r = (long)key;
+					r = (long)(ulong)key;
 					break;
 			}
 		}

@@ -51,6 +51,7 @@ namespace mfdb
 				string s = "mismatch file type(3721245) \n";
 				s += fn;
 				Dispose();
+				throw new InvalidDataException(s);
 			}
 		}
 		

@@ -73,11 +73,11 @@ namespace mfdb
 						break;
 					case 0x09:
 						k = Reader.ReadInt32();
-						Reader.BaseStream.Seek(k - 4, SeekOrigin.Current);
+						Reader.BaseStream.Seek(k, SeekOrigin.Current);
 						break;
 					case 0x0A:
 						k = Reader.ReadInt32();
-						Reader.BaseStream.Seek(2 * k + 2 - 4, SeekOrigin.Current);
+						Reader.BaseStream.Seek(2 * k + 2, SeekOrigin.Current);
 						break;
 					default:
 						return 0;
@@ -178,6 +178,7 @@ namespace mfdb
 				string s = "mismatch file type(3721246) \n";
 				s += fn;
 				Dispose();
+				throw new InvalidDataException(s);
 			}
 			// Loads the order table of tsize Int32 offsets stored at root, so readOf needs no
 			// extra seek into it.
@@ -204,7 +205,7 @@ namespace mfdb
 				// The stored length counts its own 4 bytes, so r - 4 bytes follow it.
 				Reader.BaseStream.Seek(fhead.Reserved02 + indx, SeekOrigin.Begin);
 				r = Reader.ReadInt32();
-				aptr = Reader.ReadBytes(r - 4);
+				Reader.Read(aptr, 0, r - 4);
 			}
 			return r - 4;
 		}
@@ -249,6 +250,8 @@ namespace mfdb
 				Reader.BaseStream.Seek(fhead.Reserved02 + indx, SeekOrigin.Begin);
 				Reader.ReadInt32();
 				n = Reader.ReadByte();
+				if (n != 0x00)
+					return 0;
 				for (i = 0; i < num; i++)
 				{
 					skipParam(this.atype[i]);
@@ -264,7 +267,7 @@ namespace mfdb
 			{
 				// indx is an order number mapped through iptr. Returns 1 after appending all qty
 				// fields, or 0 when out of range or when the flag byte is not 0.
-				if ((indx < 0) || ((iptr[indx] + fhead.Reserved02) >= fhead.tsize))
+				if ((indx < 0) || (indx >= fhead.tsize))
 					return 0;
 				Reader.BaseStream.Seek(iptr[indx] + fhead.Reserved02, SeekOrigin.Begin);
 				Reader.ReadInt32();
@@ -374,11 +377,11 @@ namespace mfdb
 			long indx2;
 			lock (mr)
 			{
-				// The order number is mapped to a record offset before the range check, because
-				// that check compares the offset.
-				indx2 = this.getorder(indx);
-				if ((indx < 0) || ((indx2 + fhead.Reserved02) >= fhead.tsize))
+				// The order number is checked against the entry count before it is mapped to a
+				// record offset.
+				if ((indx < 0) || (indx >= fhead.tsize))
 					return 0;
+				indx2 = this.getorder(indx);
 				mr.BaseStream.Seek(indx2 + fhead.Reserved02, SeekOrigin.Begin);
 				mr.ReadInt32();
 				n = mr.ReadByte();
@@ -393,6 +396,33 @@ namespace mfdb
 				}
 			}
 			return 1;
+		}
+		protected override int skipParam(byte n)
+		{
+			// Reading the field into a scratch list moves mr past it.
+			return readParam(new ArrayList(), n);
+		}
+		protected override int getField(ArrayList aptr, long indx, short num)
+		{
+			lock (mr)
+			{
+				if ((num < 0) || (num >= fhead.qty))
+					return 0;
+				mr.BaseStream.Seek(fhead.Reserved02 + indx, SeekOrigin.Begin);
+				mr.ReadInt32();
+				if (mr.ReadByte() != 0x00)
+					return 0;
+				for (int i = 0; i < num; i++)
+					skipParam(this.atype[i]);
+				return readParam(aptr, this.atype[num]);
+			}
+		}
+		protected override int getFieldOf(ArrayList aptr, long indx, short num)
+		{
+			// There is no iptr here: the order entry is read from the copy.
+			if ((indx < 0) || (indx >= fhead.tsize))
+				return 0;
+			return getField(aptr, getorder(indx), num);
 		}
 		public override void Dispose()
 		{
