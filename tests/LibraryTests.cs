@@ -39,6 +39,8 @@ public class LibraryTests
 		tp.InitStr("Мама мила раму, 123 рази... Ма́ма!");
 		Assert.Equal(new[] { "1:Мама@0", "111: @4", "1:мила@5", "111: @9", "1:раму@10", "3:,@14", "111: @15",
 			"6:123@16", "111: @19", "1:рази@20", "3:...@24", "111: @27", "10:Ма́ма@28", "5:!@33" }, Tokens(tp));
+		tp.InitStr("так,,"); // the same parser starts over; a run of marks at the end is one token
+		Assert.Equal(new[] { "1:так@0", "3:,,@3" }, Tokens(tp));
 	}
 
 	[Fact]
@@ -47,21 +49,34 @@ public class LibraryTests
 		var tp = new Analyze.TxtParser(Abc);
 		tp.InitStrWithStars("*мила* раму");
 		Assert.Equal("2:*мила*@0", Tokens(tp)[0]);
-		tp = new Analyze.TxtParser(Abc);
-		tp.InitStr("*мила* раму");
-		Assert.DoesNotContain("2:*мила*@0", Tokens(tp));
+		tp.InitStr("*мила* раму"); // the same parser, out of star mode
+		Assert.Equal(new[] { "105:*@0", "1:мила@1", "105:*@5", "111: @6", "1:раму@7" }, Tokens(tp));
 	}
 
 	[Theory]
 	[InlineData("utf-8")]
 	[InlineData("utf-16")]
+	[InlineData("none")] // UTF-8 without a mark
 	public void ParserReadsAFileByItsByteOrderMark(string encoding)
 	{
 		string path = Path.GetTempFileName();
-		File.WriteAllText(path, "слово ще", Encoding.GetEncoding(encoding));
+		File.WriteAllText(path, "слово ще", encoding == "none" ? new UTF8Encoding(false) : Encoding.GetEncoding(encoding));
 		var tp = new Analyze.TxtParser(Abc);
 		tp.InitText(path);
 		Assert.Equal(new[] { "1:слово@0", "111: @5", "1:ще@6" }, Tokens(tp));
+		tp.Dispose();
+		File.Delete(path);
+	}
+
+	[Fact]
+	public void ParserLooksAheadOnlyIntoTheTextLeftAfterTheLastRefill()
+	{
+		string path = Path.GetTempFileName();
+		// the refill keeps the last 1000 chars and reads 7 more, so "x x x" of the first read follows them
+		File.WriteAllText(path, string.Concat(Enumerable.Repeat("x ", 16000)) + "кінець.", Encoding.UTF8);
+		var tp = new Analyze.TxtParser(Abc);
+		tp.InitText(path);
+		Assert.Equal("5:.@32006", Tokens(tp).Last()); // a sentence end, as at the end of any text
 		tp.Dispose();
 		File.Delete(path);
 	}

@@ -75,6 +75,9 @@ namespace Analyze
 		public void Dispose()
 		{
 			position = 0;
+			end_file = false;
+			global_position = 0;
+			withStar = false;
 			if( fs != null)
 			{
 				fs.Close();
@@ -90,9 +93,9 @@ namespace Analyze
 		public void InitStr(string instr)
 		{
 			
-			// Reinitialising from a string resets the read position but not global_position or
-			// end_file, so offsets keep counting across inputs.
-			position = 0;
+			// Reinitialising from a string starts over: Dispose resets the read position, the
+			// offsets, the end flag and star mode, and closes a file opened earlier.
+			Dispose();
 			InitDiapazon(ref diapazons);
 
 			current_part = instr.ToCharArray();
@@ -112,14 +115,15 @@ namespace Analyze
 		/// </summary>
 		public void InitStrWithStars(string instr)
 		{
-			withStar = true;
 			InitStr(instr);
+			withStar = true;
 		}
 
         
 		public void  InitText(string path_)
 		{
 			
+			Dispose();
 			InitDiapazon(ref diapazons);
 
 			path = path_;
@@ -156,9 +160,8 @@ namespace Analyze
 			}
 			else
 			{
-				// With no recognised BOM the file is read as ASCII, so any byte above 127 is
-				// decoded as '?'.
-				enc_in = Encoding.ASCII;
+				// With no recognised BOM the file is read as UTF-8, which also reads plain ASCII.
+				enc_in = Encoding.UTF8;
 				fstr.Seek(0, SeekOrigin.Begin);
 			}
 		}
@@ -336,11 +339,11 @@ namespace Analyze
 					}
 				}
                 
-				// At most left_porcion/2 (500) chars of lookahead are taken for abbreviation,
-				// sentence-end and punctuation checks.
-				if( (c.Length - current_analize) < left_porcion/2)
+				// At most left_porcion/2 (500) chars of lookahead, up to the end of the valid text,
+				// are taken for abbreviation, sentence-end and punctuation checks.
+				if( (end_array - current_analize) < left_porcion/2)
 				{
-					temp = c.Length - current_analize;
+					temp = end_array - current_analize;
 				}
 				else
 				{
@@ -694,6 +697,9 @@ namespace Analyze
 										break;
 									}
 								} 
+								// A run that lasts to the end of the lookahead ends the token too.
+								break_or_continue = true;
+								start_analise = current_analize+str.Length;
 							}
 							else
 							{
@@ -754,10 +760,6 @@ namespace Analyze
 			return result;
 		}
 
-		/// <summary>
-		/// Ranges 24 and 28 are the same, and because the first match wins, range 28 is never
-		/// returned.
-		/// </summary>
 		private void InitDiapazon(ref Char[,] diapazon)
 		{
 			diapazon = new Char [31,2];
@@ -846,8 +848,8 @@ namespace Analyze
 			diapazon[27, 0]='\uFE50';
 			diapazon[27, 1]='\uFE6F';
       
-			diapazon[28, 0]='\uFB50';
-			diapazon[28, 1]='\uFDFF';
+			diapazon[28, 0]='\uFE70';
+			diapazon[28, 1]='\uFEFF';
 
 			diapazon[29, 0]='\uFF00';
 			diapazon[29, 1]='\uFFEF';

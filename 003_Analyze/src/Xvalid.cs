@@ -51,7 +51,8 @@ namespace Analyze
 				schemeCollection = new XmlSchemaCollection();
 				//добавление схемы в коллекцию
 				//(1-е пространство имен, 2-й параметр - путь к схеме)
-				schemeCollection.Add("http://evlevia.org.ua/e_lib/XMLSchema", new XmlTextReader(pathToSchema));	
+				using (XmlTextReader schemaReader = new XmlTextReader(pathToSchema))
+					schemeCollection.Add("http://evlevia.org.ua/e_lib/XMLSchema", schemaReader);	
 				// Reset before reading, because the handler only ever sets this to false and a
 				// previous run may have left it so.
 				Xvalid.Success = true;
