@@ -193,6 +193,9 @@ public class PartsTests
 		w = "дубів";
 		Assert.Equal(1, acc.putAccent(ref w, 0, 9, 0, TMorph.P_I_M, 1, 2)); // accent type 1 moves it by 2
 		Assert.Equal("дубі́в", w);
+		w = "осика";
+		Assert.Equal(1, acc.putAccent(ref w, 0, 9, 0, TMorph.P_I_F, 1, 0)); // no position, the first vowel at the start
+		Assert.Equal("оси́ка", w);
 		w = "мною";
 		acc.putAccent(ref w, 0, 5, 0, TMorph.P_Z, 3, 4); // a negative offset
 		Assert.Equal("мно́ю", w);

@@ -284,11 +284,11 @@ namespace phonation {
             }
 
             // Without stored positions the slot right after the first vowel becomes the base
-            // position. Because GetVocal also returns 0 for a vowel at index 0, a word starting
-            // with a vowel ends here with result 2.
+            // position. GetVocal also returns 0 for a vowel at index 0, so the first letter is
+            // checked before the word is taken to have no vowel.
             if (ac_arr[0] == 0) {  // если задано фиксированное ударение 
                 byte pos = ((byte)GetVocal(wrd.ToString(), 1));
-                if (pos == 0) {
+                if (pos == 0 && InVocal(wrd[0]) < 0) {
                     return 2; // в слове нет
                 }
                 ac_arr[0] = (byte)(pos + 1); // index of vowel letter [0,1..]

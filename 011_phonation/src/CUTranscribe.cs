@@ -66,9 +66,9 @@ namespace phonation
             // 2. ZAMESTVANE SHCHE
             if (argins.IndexOf("/у ") != -1) // "у "
             {
-                // This reads the character three places after "/у ". If "/у " sits at the very end
-                // of the input, the index is out of range and an exception is thrown.
-                test = argins[argins.IndexOf("/у ") + 3];
+                // This reads the character three places after "/у "; the space added to the copy
+                // read here stands for the end of the input.
+                test = (argins + " ")[argins.IndexOf("/у ") + 3];
                 // apcorr is the starting offset used later when stress codes are applied. It is
                 // set to 5 whenever a "/у " or "/в " marker occurs.
                 apcorr = 5;
@@ -84,7 +84,7 @@ namespace phonation
             if (argins.IndexOf("/в ") != -1) // "в "
             {
                 apcorr = 5;
-                test = argins[argins.IndexOf("/в ") + 3];
+                test = (argins + " ")[argins.IndexOf("/в ") + 3];
                 if (QLet.IndexOf(test) != -1 // глупаво е може да е "а, в"
                  && VForms.IndexOf(test) != -1) // но не целите форми
                 {
@@ -110,7 +110,7 @@ namespace phonation
             {
                 // After з, a following є, ї, ю or я gets an apostrophe. The apostrophe later
                 // forces the iotated reading, as a word start would.
-                if (VBiForms.IndexOf(argins[argins.IndexOf(" з ") + 3]) != -1)
+                if (VBiForms.IndexOf((argins + " ")[argins.IndexOf(" з ") + 3]) != -1)
                     argins = argins.Replace(" з ", " з'");
                 else
                     argins = argins.Replace(" з ", " з");
@@ -126,7 +126,7 @@ namespace phonation
             {
                 // The index is 7, the length of " через ", so this inspects the first letter of
                 // the next word.
-                if (VBiForms.IndexOf(argins[argins.IndexOf(" через ") + 7]) != -1)
+                if (VBiForms.IndexOf((argins + " ")[argins.IndexOf(" через ") + 7]) != -1)
                     argins = argins.Replace(" через ", " через'");
                 else
                     argins = argins.Replace(" через ", " через");
@@ -139,9 +139,8 @@ namespace phonation
             if (argins.StartsWith("до ")) argins = argins.Remove(2, 1); // "до " > "до"
             if (argins.StartsWith("з ")) // з -- главоломка, ес такъв
             {
-                // Reading argins[2] assumes something follows "з ". An input of exactly "з "
-                // throws an exception here.
-                if (VBiForms.IndexOf(argins[2]) != -1)
+                // An input of exactly "з " has nothing after the space: it reads as a space.
+                if (VBiForms.IndexOf((argins + " ")[2]) != -1)
                 {
                     argins = argins.Remove(1, 1); // "з " > "з'"
                     argins = argins.Insert(1, "'");
@@ -161,7 +160,7 @@ namespace phonation
             if (argins.StartsWith("про ")) argins = argins.Remove(3, 1); // "про " > "про"
             if (argins.StartsWith("через ")) // через -- главоломка
             {
-                if (VBiForms.IndexOf(argins[6]) != -1)
+                if (VBiForms.IndexOf((argins + " ")[6]) != -1)
                 {
                     argins = argins.Remove(5, 1); // "через " > "через'"
                     argins = argins.Insert(5, "'");
@@ -447,8 +446,8 @@ namespace phonation
                  i++;
                  znak++;
             } // while(znak < Copyargins.Length)
-            while(outs[0]=='#') outs = outs.Remove(0, 1);
-            while(outs[outs.Length-1]=='#') outs = outs.Remove(outs.Length-1, 1);
+            while(outs.Length > 0 && outs[0]=='#') outs = outs.Remove(0, 1);
+            while(outs.Length > 0 && outs[outs.Length-1]=='#') outs = outs.Remove(outs.Length-1, 1);
             // The length mark is moved after the softness marker, so the lengthened-soft rules
             // below see the pattern in the order they expect.
             outs = outs.Replace(":`", "`:");
@@ -711,7 +710,7 @@ namespace phonation
             }
             // When the result starts with the stressed і symbol, a second variant is added that
             // uses strФ in its place.
-            if (outs[0] == strЖ_[0])
+            if (outs.Length > 0 && outs[0] == strЖ_[0])
             {
                 str1 = outs;
                 str1 = str1.Replace(strЖ_, strФ);
