@@ -247,6 +247,7 @@ public class PartsTests
 		Assert.Equal("", g.getsemcomm(1003, out f6, out f7));
 		Assert.Equal("наголос у множині на закінченні", g.getparcomm(2));
 		Assert.Equal("[ве-ен-зе\u0301]", g.getransabbr(1007));
+		Assert.Equal(1, Call(g, "getfirstvocal", "читати")); // a stem with no stored stress: its first vowel
 		acc.Dispose();
 		m.Dispose();
 	}

@@ -610,14 +610,14 @@ namespace inflectgenerate
 		private  int getfirstvocal(string s)
 		{
 
-			int q;
+			int q, first=-1;
 			for(int i=0;i<this.ukrvocal.Length;i++)
 			{
 				q=s.IndexOf(ukrvocal[i]);
-				if(q>=0)
-					return q;
+				if(q>=0 && (first<0 || q<first))
+					first=q;
 			}
-			return 0;
+			return first<0 ? 0 : first;
 		}
 
 		private string setwordmark(string word,string word2,
