@@ -178,7 +178,7 @@ namespace mfdb
 		/// starts from nothing; both handles are null-checked, so repeated calls do nothing more.
 		/// </summary>
 		public virtual void deprov(){
-			fhead.cletter=null; fhead.sletter=null;
+			fhead.cletter=null; fhead.cletter=null;
 			atype=null;
 			fname=null;
 			if (Reader != null) {Reader.Close(); Reader = null;}
