@@ -107,7 +107,8 @@ namespace lib5
 			}
 			catch(Exception e)
 			{
-				System.Console.WriteLine("Create object error.", e.ToString());
+				System.Console.WriteLine("Create object error.\n" + e.ToString());
+				throw;
 			}
 		}
 
@@ -163,6 +164,7 @@ namespace lib5
 			catch (Exception e)
 			{
 				System.Console.WriteLine(e.ToString());
+				throw;
 			}
 		}
 
@@ -172,7 +174,11 @@ namespace lib5
 			mrph.Dispose();
 			mainReestr.Dispose();
 			dictsyn.Dispose();
+			dictant.Dispose();
 			phdict.Dispose();
+			if (scomm != null) scomm.Dispose();
+			if (pcomm != null) pcomm.Dispose();
+			if (transabbr != null) transabbr.Dispose();
 		}
 
 		public int ReestrGetID(int i, gldesc.dic dict, bool singledict)
@@ -204,9 +210,8 @@ namespace lib5
 			catch(Exception e)
 			{
 				System.Console.WriteLine(e.ToString());
-                // On an exception this returns 0, not -1, so callers such as SupplyPageOfData
-                // treat the row as present with id 0.
-                return 0;
+                // On an exception this returns -1, so callers such as SupplyPageOfData skip the row.
+                return -1;
 			}
 			return id;
 		}
@@ -517,6 +522,7 @@ namespace lib5
 			}
 			catch(Exception e)
 			{
+				xtr.Close();
 				System.Console.WriteLine(e.Message);
 				return;
 			}
