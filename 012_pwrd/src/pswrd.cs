@@ -104,7 +104,9 @@ namespace pwrd {
 		/// <returns>Random data</returns>
 		protected static byte[] GenerateRandom (int size) {
 			byte[] ret = new byte[size];
-			RandomNumberGenerator.Create().GetBytes(ret);
+			using (RandomNumberGenerator rng = RandomNumberGenerator.Create()) {
+				rng.GetBytes(ret);
+			}
 			return ret;
 		}
 
