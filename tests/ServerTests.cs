@@ -16,12 +16,12 @@ public class ServerTests
 	{
 		string root = Path.GetDirectoryName(Repo.Dictionary.TrimEnd(Path.DirectorySeparatorChar));
 		var config = new XmlDocument();
-		config.Load(Path.Combine(root, "014_servdictparam", "App.config"));
+		config.Load(Path.Combine(root, "servdictparam", "App.config"));
 		int port = int.Parse(config.SelectSingleNode("//channel").Attributes["port"].Value);
 		bool taken = true; // the answers must come from the server this test starts
 		try { new TcpClient("127.0.0.1", port).Close(); } catch (SocketException) { taken = false; }
 		Assert.False(taken, "something already listens on port " + port + "; stop it before this test");
-		var server = Process.Start(new ProcessStartInfo("bash", Path.Combine(root, "014_servdictparam", "start.sh")) { UseShellExecute = false });
+		var server = Process.Start(new ProcessStartInfo("bash", Path.Combine(root, "servdictparam", "start.sh")) { UseShellExecute = false });
 		try
 		{
 			for (int i = 0; ; i++)
