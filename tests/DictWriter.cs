@@ -18,8 +18,8 @@ public static class DictWriter
 	public const int MorphSign = 3721244, IndexSign = 3721245, RecordSign = 3721246;
 	static readonly CHashDB hash = new CHashDB();
 
-	public static int TextBucket(string key, int seed) { return hash.chash(key.ToCharArray(), seed); }
-	public static int IntBucket(long key, int seed) { return (int)hash.ihash(key, seed); }
+	public static int TextBucket(string key, int hashSize) { return hash.chash(key.ToCharArray(), hashSize); }
+	public static int IntBucket(long key, int hashSize) { return (int)hash.ihash(key, hashSize); }
 
 	/// <summary>The order prepcmp gives in a file without a type table: letters by alphabet.</summary>
 	public static string SortKey(string s)
@@ -35,13 +35,13 @@ public static class DictWriter
 
 	static int HeaderSize(byte[] types) { return 22 * 4 + (types != null ? 4 + types.Length : 0) + 8 + Small.Length * 4 + 22; }
 
-	static byte[] File(int sign, int root, int tsize, int seed, int var02, byte[] types, ushort index, byte[] body)
+	static byte[] File(int sign, int root, int tsize, int hashSize, int dataOffset, byte[] types, ushort index, byte[] body)
 	{
 		var ms = new MemoryStream();
 		var w = new BinaryWriter(ms, Encoding.Unicode);
 		int[] head = new int[22];
 		head[0] = sign; head[1] = 1; head[5] = HeaderSize(types) + body.Length; head[6] = root; head[7] = tsize;
-		head[8] = seed; head[9] = var02;
+		head[8] = hashSize; head[9] = dataOffset;
 		foreach (int v in head) w.Write(v);
 		if (types != null) { w.Write((ushort)types.Length); w.Write(index); w.Write(types); }
 		w.Write(1058); w.Write(Small.Length);
@@ -84,11 +84,11 @@ public static class DictWriter
 	/// A record file (path.rdb) and its index over column key (index.hdb, or path.hdb); text keys
 	/// are hashed in capitals, as CDataIndex looks them up.
 	/// </summary>
-	public static void Table(string path, byte[] types, ushort key, int seed, IEnumerable<object[]> rows, string index = null)
+	public static void Table(string path, byte[] types, ushort key, int hashSize, IEnumerable<object[]> rows, string index = null)
 	{
 		var data = new BinaryWriter(new MemoryStream(), Encoding.Unicode);
 		var offsets = new List<int>();
-		var buckets = Enumerable.Range(0, seed).Select(i => new List<int>()).ToArray();
+		var buckets = Enumerable.Range(0, hashSize).Select(i => new List<int>()).ToArray();
 		foreach (object[] row in rows)
 		{
 			var rec = new BinaryWriter(new MemoryStream(), Encoding.Unicode);
@@ -99,7 +99,7 @@ public static class DictWriter
 			offsets.Add(at);
 			data.Write(r.Length + 4); data.Write(r);
 			object k = row[key];
-			buckets[k is string ? TextBucket(((string)k).ToUpperInvariant(), seed) : IntBucket(Convert.ToInt64(k), seed)].Add(at);
+			buckets[k is string ? TextBucket(((string)k).ToUpperInvariant(), hashSize) : IntBucket(Convert.ToInt64(k), hashSize)].Add(at);
 		}
 		foreach (int o in offsets) data.Write(o);
 		byte[] body = ((MemoryStream)data.BaseStream).ToArray();

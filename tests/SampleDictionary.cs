@@ -16,7 +16,7 @@ public static class SampleDictionary
 		public string[] Forms; // ending:grammeme[:sign], in paradigm order (flexnum = index)
 	}
 
-	public const int WbSeed = 7, UniSeed = 5, TableSeed = 5;
+	public const int WbHashSize = 7, UniHashSize = 5, TableHashSize = 5;
 
 	public static readonly Word[] Words =
 	{
@@ -53,8 +53,8 @@ public static class SampleDictionary
 		Directory.CreateDirectory(mrph); Directory.CreateDirectory(acc);
 
 		// stems: zero-terminated stem, WordId, typeinfl, part, typeacc, Nominal, OwnerCode, homonym
-		var stems = Enumerable.Range(0, WbSeed).Select(i => new List<Word>()).ToArray();
-		foreach (Word w in Words) stems[DictWriter.TextBucket(w.Stem.ToLowerInvariant(), WbSeed)].Add(w);
+		var stems = Enumerable.Range(0, WbHashSize).Select(i => new List<Word>()).ToArray();
+		foreach (Word w in Words) stems[DictWriter.TextBucket(w.Stem.ToLowerInvariant(), WbHashSize)].Add(w);
 		File.WriteAllBytes(Path.Combine(mrph, "uawbs.hdb"), DictWriter.HashFile(DictWriter.MorphSign, null, 0,
 			stems.Select(b => new KeyValuePair<int, byte[]>(b.Count, Bytes(bw => {
 				foreach (Word w in b)
@@ -65,9 +65,9 @@ public static class SampleDictionary
 			}))).ToList()));
 
 		// WordId index: pairs of WordId and the stem's bucket
-		var uni = Enumerable.Range(0, UniSeed).Select(i => new List<int>()).ToArray();
+		var uni = Enumerable.Range(0, UniHashSize).Select(i => new List<int>()).ToArray();
 		foreach (Word w in Words)
-			uni[DictWriter.IntBucket(w.Id, UniSeed)].AddRange(new[] { w.Id, DictWriter.TextBucket(w.Stem.ToLowerInvariant(), WbSeed) });
+			uni[DictWriter.IntBucket(w.Id, UniHashSize)].AddRange(new[] { w.Id, DictWriter.TextBucket(w.Stem.ToLowerInvariant(), WbHashSize) });
 		File.WriteAllBytes(Path.Combine(mrph, "uawuni.hdb"), DictWriter.HashFile(DictWriter.MorphSign, null, 0,
 			uni.Select(b => new KeyValuePair<int, byte[]>(b.Count / 2, DictWriter.Ints(b))).ToList()));
 
@@ -85,7 +85,7 @@ public static class SampleDictionary
 			}))).ToList()));
 
 		// null-stem forms: whole form, type, ending number, WordId
-		DictWriter.Table(Path.Combine(mrph, "uawbnull"), new byte[] { 10, 5, 5, 5 }, 0, TableSeed,
+		DictWriter.Table(Path.Combine(mrph, "uawbnull"), new byte[] { 10, 5, 5, 5 }, 0, TableHashSize,
 			Words.Where(w => w.Stem == "").SelectMany(w => w.Forms.Select((f, i) => new object[] { Ending(f), w.Type, i, w.Id })));
 
 		// main word list in the order COrderList.Search compares lemmas
@@ -93,12 +93,12 @@ public static class SampleDictionary
 			Words.OrderBy(w => DictWriter.SortKey(Lemma(w)), StringComparer.Ordinal).Select(w => w.Id).ToList());
 
 		// comments: semantic (with paradigm note and abbreviation template), by paradigm type, abbreviation transcription
-		DictWriter.Table(Path.Combine(mrph, "wscomm"), new byte[] { 5, 10, 10, 10 }, 0, TableSeed, new[] {
+		DictWriter.Table(Path.Combine(mrph, "wscomm"), new byte[] { 5, 10, 10, 10 }, 0, TableHashSize, new[] {
 			new object[] { 1002, "де\"рево з міцною деревиною", "дуби\" — мн. від дуб", "Р. в.: $" },
 			new object[] { 1001, "сільський будинок", "", "" } });
-		DictWriter.Table(Path.Combine(mrph, "pcomm"), new byte[] { 3, 10 }, 0, TableSeed, new[] {
+		DictWriter.Table(Path.Combine(mrph, "pcomm"), new byte[] { 3, 10 }, 0, TableHashSize, new[] {
 			new object[] { (short)2, "наголос у множині на закінченні" } });
-		DictWriter.Table(Path.Combine(acc, "tabbr"), new byte[] { 5, 10 }, 0, TableSeed, new[] {
+		DictWriter.Table(Path.Combine(acc, "tabbr"), new byte[] { 5, 10 }, 0, TableHashSize, new[] {
 			new object[] { 1007, "[ве-ен-зе\u0301]" } });
 
 		// accent types: type, grammeme, offsets of the four stress positions (255 switches one off)
@@ -106,11 +106,11 @@ public static class SampleDictionary
 		foreach (int g in new[] { 8, 9, 10, 11, 12, 13, 14 }) rows.Add(new object[] { (short)1, (short)g, (short)2, (short)255, (short)255, (short)255 });
 		foreach (int g in new[] { 8, 10, 11, 12, 13, 14 }) rows.Add(new object[] { (short)2, (short)g, (short)3, (short)255, (short)255, (short)255 });
 		rows.Add(new object[] { (short)3, (short)5, (short)-1, (short)255, (short)255, (short)255 });
-		DictWriter.Table(Path.Combine(acc, "uaccent"), new byte[] { 3, 3, 3, 3, 3, 3 }, 0, TableSeed, rows);
+		DictWriter.Table(Path.Combine(acc, "uaccent"), new byte[] { 3, 3, 3, 3, 3, 3 }, 0, TableHashSize, rows);
 		// minimal stress limits (five) and irregular stress (two) by WordId
-		DictWriter.Table(Path.Combine(acc, "uacminor"), new byte[] { 5, 1, 1, 1, 1, 1 }, 0, TableSeed, new[] {
+		DictWriter.Table(Path.Combine(acc, "uacminor"), new byte[] { 5, 1, 1, 1, 1, 1 }, 0, TableHashSize, new[] {
 			new object[] { 1005, 6, 127, 0, 0, 0 } });
-		DictWriter.Table(Path.Combine(acc, "uatirreg"), new byte[] { 5, 1, 1 }, 0, TableSeed, new[] {
+		DictWriter.Table(Path.Combine(acc, "uatirreg"), new byte[] { 5, 1, 1 }, 0, TableHashSize, new[] {
 			new object[] { 1003, 0, 0 } });
 		WriteDictionaries(dir);
 	}
@@ -130,9 +130,9 @@ public static class SampleDictionary
 			string d = Path.Combine(dir, kind.Name);
 			Directory.CreateDirectory(d);
 			// word to article ids, and the articles by id
-			DictWriter.Table(Path.Combine(d, "di" + kind.Name), new byte[] { 5, 5 }, 0, TableSeed,
+			DictWriter.Table(Path.Combine(d, "di" + kind.Name), new byte[] { 5, 5 }, 0, TableHashSize,
 				kind.Rows.Select(r => new object[] { r[0], r[1] }), Path.Combine(d, "duni" + kind.Name));
-			DictWriter.Table(Path.Combine(d, "a" + kind.Name), new byte[] { 5, (byte)(kind.Text ? 10 : 9) }, 0, TableSeed,
+			DictWriter.Table(Path.Combine(d, "a" + kind.Name), new byte[] { 5, (byte)(kind.Text ? 10 : 9) }, 0, TableHashSize,
 				kind.Rows.Select(r => new object[] { r[1], kind.Text ? r[2] : cmpct.zgcmpct.gzmcomp(Encoding.Unicode.GetBytes((string)r[2])) }),
 				Path.Combine(d, "ai" + kind.Name));
 			DictWriter.OrderList(Path.Combine(d, kind.Name + "list.lst"), Register(kind.Rows.Select(r => (int)r[0])));
@@ -141,11 +141,11 @@ public static class SampleDictionary
 		string f = Path.Combine(dir, "fras");
 		Directory.CreateDirectory(f);
 		// phrase id, text (a double quote after a stressed vowel), word count, article id, sort, WordId
-		DictWriter.Table(Path.Combine(f, "ifras"), new byte[] { 5, 10, 1, 5, 5, 5 }, 5, TableSeed, new[] {
+		DictWriter.Table(Path.Combine(f, "ifras"), new byte[] { 5, 10, 1, 5, 5, 5 }, 5, TableHashSize, new[] {
 			new object[] { 1, "моя\" ха\"та скра\"ю", (sbyte)3, 11, 1, 1001 },
 			new object[] { 2, "вино\"сити смі\"ття з ха\"ти", (sbyte)4, 12, 2, 1001 } });
 		// article id, text, word count
-		DictWriter.Table(Path.Combine(f, "fras"), new byte[] { 5, 10, 1 }, 0, TableSeed, new[] {
+		DictWriter.Table(Path.Combine(f, "fras"), new byte[] { 5, 10, 1 }, 0, TableHashSize, new[] {
 			new object[] { 11, "<b>Моя\u0301 ха\u0301та скра\u0301ю</b> — мене це не стосується.", (sbyte)3 },
 			new object[] { 12, "<b>Вино\u0301сити смі\u0301ття з ха\u0301ти</b> — розповідати про чужі сварки.", (sbyte)4 } });
 		DictWriter.OrderList(Path.Combine(f, "fraslist.lst"), Register(new[] { 1001 }));

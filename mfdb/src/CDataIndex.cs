@@ -113,7 +113,7 @@ namespace mfdb
 				// The key is upper-cased before hashing, so keys that differ only in case land in
 				// the same bucket.
 				HashStore.ToCapLetters(ckey2); // UpperCase로 만들기.
-				hashp = HashStore.chash(ckey2, HashStore.fhead.HashSeed); // 해쉬포인트 얻기.
+				hashp = HashStore.chash(ckey2, HashStore.fhead.HashSize); // 해쉬포인트 얻기.
 			}
 			else // 정수타입
 			{
@@ -147,7 +147,7 @@ namespace mfdb
 						break;
 				}
 
-				hashp = HashStore.ihash(k, HashStore.fhead.HashSeed); // 해쉬포인트 얻기
+				hashp = HashStore.ihash(k, HashStore.fhead.HashSize); // 해쉬포인트 얻기
 			}
 
 			int[] dptr = null;
@@ -228,7 +228,7 @@ namespace mfdb
                 ckey2[i] = '\0';
 
                 HashStore.ToCapLetters(ckey2); // UpperCase로 만들기.
-                hashp = HashStore.chash(ckey2, HashStore.fhead.HashSeed); // 해쉬포인트 얻기.
+                hashp = HashStore.chash(ckey2, HashStore.fhead.HashSize); // 해쉬포인트 얻기.
             }
             else // 정수타입
             {
@@ -260,7 +260,7 @@ namespace mfdb
                         break;
                 }
 
-                hashp = HashStore.ihash(k, HashStore.fhead.HashSeed); // 해쉬포인트 얻기
+                hashp = HashStore.ihash(k, HashStore.fhead.HashSize); // 해쉬포인트 얻기
             }
 
 			int[] dptr = null;
@@ -342,7 +342,7 @@ namespace mfdb
 				ckey2[i] = '\0';
 
 				HashStore.ToCapLetters(ckey2); // UpperCase로 만들기.
-				hashp = HashStore.chash(ckey2, HashStore.fhead.HashSeed); // 해쉬포인트 얻기.
+				hashp = HashStore.chash(ckey2, HashStore.fhead.HashSize); // 해쉬포인트 얻기.
 			}
 			else // 정수타입
 			{
@@ -374,7 +374,7 @@ namespace mfdb
 						break;
 				}
 
-				hashp = HashStore.ihash(k, HashStore.fhead.HashSeed); // 해쉬포인트 얻기
+				hashp = HashStore.ihash(k, HashStore.fhead.HashSize); // 해쉬포인트 얻기
 			}
 
 			int[] dptr = null;

@@ -1,5 +1,5 @@
 /*
- * Hashed dictionary files. After the CFHead header, the bucket table at fhead.root holds HashSeed
+ * Hashed dictionary files. After the CFHead header, the bucket table at fhead.root holds HashSize
  * entries of Int32 HashPointer, UInt16 qty and UInt16 Length (the bucket's byte size). The hash
  * functions need no open file, so whatever writes these files calls them too.
  */
@@ -21,12 +21,12 @@ namespace mfdb
 		/// </summary>
 		public void inithashptrs()
 		{
-			hashptrs = new hashpointmrph[fhead.HashSeed];
+			hashptrs = new hashpointmrph[fhead.HashSize];
 			if (Reader == null) return;
 			lock (this)
 			{
 				Reader.BaseStream.Seek(fhead.root, SeekOrigin.Begin);
-				for (int i = 0; i < fhead.HashSeed; i++)
+				for (int i = 0; i < fhead.HashSize; i++)
 				{
 					hashptrs[i].HashPointer = Reader.ReadInt32();
 					hashptrs[i].qty = Reader.ReadUInt16();
@@ -82,7 +82,7 @@ namespace mfdb
 
 		public virtual int getPointer(ref int[] aptr, long indx)
 		{
-			if ((indx < 0) || (indx >= fhead.HashSeed)) return 0;
+			if ((indx < 0) || (indx >= fhead.HashSize)) return 0;
 			ushort end = hashptrs[indx].qty;
 			if (end > 0)
 			{

@@ -1,6 +1,6 @@
 /*
- * Keeps a hash database's buckets in memory: the constructor reads, for each of the var01 buckets,
- * qty Int32 record pointers from offset hptr, and getPointer then returns them with no further
+ * Keeps a hash database's buckets in memory: the constructor reads, for each of the HashSize buckets,
+ * qty Int32 record pointers from offset HashPointer, and getPointer then returns them with no further
  * file access.
  */
 using System.IO;
@@ -35,8 +35,8 @@ namespace mfdb
 			// bucket.
 			lock(this)
 			{
-				this.rawpointer = new int[fhead.HashSeed][];
-				for (int i = 0; i < fhead.HashSeed; i++)
+				this.rawpointer = new int[fhead.HashSize][];
+				for (int i = 0; i < fhead.HashSize; i++)
 				{
 					this.Reader.BaseStream.Seek(this.hashptrs[i].HashPointer, SeekOrigin.Begin);
 					this.rawpointer[i] = new int[this.hashptrs[i].qty];
@@ -75,7 +75,7 @@ namespace mfdb
 			// An out-of-range bucket returns 0, and an empty bucket returns 0 with aptr unchanged.
 			// aptr receives the cached array itself, so any change the caller makes alters the
 			// cache.
-			if ((indx < 0) || (indx >= fhead.HashSeed)) return 0;
+			if ((indx < 0) || (indx >= fhead.HashSize)) return 0;
 			ushort end = this.hashptrs[indx].qty;
 			if (end > 0)
 				aptr = this.rawpointer[indx];

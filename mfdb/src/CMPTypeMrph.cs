@@ -16,9 +16,9 @@ namespace mfdb
         		int j,k,l;
 
             	lock (this) {        		
-            		// fhead.HashSeed is used as the number of types; mtype[t-1] holds type t.
-            		mtype = new atype[fhead.HashSeed];
-            		for (i=0;i<fhead.HashSeed;i++)
+            		// fhead.HashSize is used as the number of types; mtype[t-1] holds type t.
+            		mtype = new atype[fhead.HashSize];
+            		for (i=0;i<fhead.HashSize;i++)
             			{
             				mtype[i] = new atype();
             				mtype[i].qty = this.hashptrs[i].qty;

@@ -1,5 +1,5 @@
 /*
- * Reads a record file whose header gives a data start offset (var02), a per-record field count
+ * Reads a record file whose header gives a data start offset (DataOffset), a per-record field count
  * (qty) and an order table of Int32 offsets at root. Each record is an Int32 length, a flag byte
  * that must be 0, then qty fields whose type codes come from atype. Reads by offset go through
  * readData and getField, and reads by order number go through readOf and getFieldOf.
@@ -18,7 +18,7 @@ namespace mfdb
 	public class CRawDB : CFHead
 	{
 		/// <summary>
-		/// Order table: iptr[i] is the offset, relative to var02, of the record with order number
+		/// Order table: iptr[i] is the offset, relative to DataOffset, of the record with order number
 		/// i. The file constructor fills it once.
 		/// </summary>
 		protected int[] iptr;
@@ -203,7 +203,7 @@ namespace mfdb
 			lock (Reader)
 			{
 				// The stored length counts its own 4 bytes, so r - 4 bytes follow it.
-				Reader.BaseStream.Seek(fhead.Reserved02 + indx, SeekOrigin.Begin);
+				Reader.BaseStream.Seek(fhead.DataOffset + indx, SeekOrigin.Begin);
 				r = Reader.ReadInt32();
 				Reader.Read(aptr, 0, r - 4);
 			}
@@ -215,9 +215,9 @@ namespace mfdb
 			byte n;
 			lock (Reader)
 			{
-				// indx is an offset from var02, not an order number. The Int32 length is skipped,
+				// indx is an offset from DataOffset, not an order number. The Int32 length is skipped,
 				// and the flag byte must be 0 before the fields are read.
-				Reader.BaseStream.Seek(fhead.Reserved02 + indx, SeekOrigin.Begin);
+				Reader.BaseStream.Seek(fhead.DataOffset + indx, SeekOrigin.Begin);
 				Reader.ReadInt32();
 				n = Reader.ReadByte();
 				if (n != 0x00)
@@ -247,7 +247,7 @@ namespace mfdb
 				// so that the stream lands on field num.
 				if ((num < 0) || (num >= fhead.qty))
 					return 0; //неверный параметр num - поля нет
-				Reader.BaseStream.Seek(fhead.Reserved02 + indx, SeekOrigin.Begin);
+				Reader.BaseStream.Seek(fhead.DataOffset + indx, SeekOrigin.Begin);
 				Reader.ReadInt32();
 				n = Reader.ReadByte();
 				if (n != 0x00)
@@ -269,7 +269,7 @@ namespace mfdb
 				// fields, or 0 when out of range or when the flag byte is not 0.
 				if ((indx < 0) || (indx >= fhead.tsize))
 					return 0;
-				Reader.BaseStream.Seek(iptr[indx] + fhead.Reserved02, SeekOrigin.Begin);
+				Reader.BaseStream.Seek(iptr[indx] + fhead.DataOffset, SeekOrigin.Begin);
 				Reader.ReadInt32();
 				n = Reader.ReadByte();
 				if (n != 0x00)
@@ -296,7 +296,7 @@ namespace mfdb
 					return 0;
 				if ((num < 0) || (num >= fhead.qty))
 					return 0; //неверный параметр num - поля нет
-				Reader.BaseStream.Seek(iptr[indx] + fhead.Reserved02, SeekOrigin.Begin);
+				Reader.BaseStream.Seek(iptr[indx] + fhead.DataOffset, SeekOrigin.Begin);
 				Reader.ReadInt32();
 				n = Reader.ReadByte();
 				if (n != 0x00)
@@ -355,7 +355,7 @@ namespace mfdb
 			byte n;
 			lock (mr)
 			{
-				mr.BaseStream.Seek(fhead.Reserved02 + indx, SeekOrigin.Begin);
+				mr.BaseStream.Seek(fhead.DataOffset + indx, SeekOrigin.Begin);
 				mr.ReadInt32();
 				n = mr.ReadByte();
 				if (n != 0x00)
@@ -382,7 +382,7 @@ namespace mfdb
 				if ((indx < 0) || (indx >= fhead.tsize))
 					return 0;
 				indx2 = this.getorder(indx);
-				mr.BaseStream.Seek(indx2 + fhead.Reserved02, SeekOrigin.Begin);
+				mr.BaseStream.Seek(indx2 + fhead.DataOffset, SeekOrigin.Begin);
 				mr.ReadInt32();
 				n = mr.ReadByte();
 				if (n != 0x00)
@@ -408,7 +408,7 @@ namespace mfdb
 			{
 				if ((num < 0) || (num >= fhead.qty))
 					return 0;
-				mr.BaseStream.Seek(fhead.Reserved02 + indx, SeekOrigin.Begin);
+				mr.BaseStream.Seek(fhead.DataOffset + indx, SeekOrigin.Begin);
 				mr.ReadInt32();
 				if (mr.ReadByte() != 0x00)
 					return 0;

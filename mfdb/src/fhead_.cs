@@ -15,8 +15,8 @@ namespace mfdb
 		public int fsize;
 		public int root;    //루트 노드
 		public int tsize;   //테이블 크기
-		public int HashSeed;
-		public int Reserved02;
+		public int HashSize;
+		public int DataOffset;
 		public int Reserved03;
 		public int Reserved04;
 		public int Reserved05;
@@ -40,7 +40,7 @@ namespace mfdb
 		public int lang_id;
 
 		public int cntletter;   // 자음, 모음 수
-		public char[] Data;
+		public char[] Date;
 		public char[] cletter;   // 자음
 		public char[] sletter;   // 모음
 	}

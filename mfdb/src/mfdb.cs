@@ -2,8 +2,8 @@
  * Reads a binary dictionary file through a Unicode BinaryReader. CFHead opens the file and parses
  * its header: fixed 32-bit fields, an optional type byte table, and paired small and capital
  * letter tables. It also provides case mapping and helpers for zero-terminated char arrays.
- * WordHashReader and CIhashMrph use fhead.HashSeed with chash or lhash to pick a bucket, seek to
- * that bucket's hptr offset and scan its qty records. InMemoryWordHash and CMIhashMrph read every
+ * WordHashReader and CIhashMrph use fhead.HashSize with chash or lhash to pick a bucket, seek to
+ * that bucket's HashPointer offset and scan its qty records. InMemoryWordHash and CMIhashMrph read every
  * bucket once in their constructors, drop hashptrs and then search arrays instead. All stream
  * reads share one Reader position, so each seek and the reads after it happen under lock(this).
  */
@@ -189,7 +189,7 @@ namespace mfdb
 		/// Reads in file order, since each read advances the shared stream. The order is 22 Int32
 		/// fields, then a UInt16 count, a UInt16 index and count type bytes (only when sign is not
 		/// 3721244). Then come the language id, the letter count, interleaved small and capital
-		/// char pairs, and 11 Data chars.
+		/// char pairs, and 11 Date chars.
 		/// </summary>
 		public virtual void readFHeading(ref fhead_ fh){
 			fh.sign = Reader.ReadInt32();
@@ -200,8 +200,8 @@ namespace mfdb
 			fh.fsize = Reader.ReadInt32();
 			fh.root = Reader.ReadInt32();
 			fh.tsize = Reader.ReadInt32();
-			fh.HashSeed = Reader.ReadInt32();
-			fh.Reserved02 = Reader.ReadInt32();
+			fh.HashSize = Reader.ReadInt32();
+			fh.DataOffset = Reader.ReadInt32();
 			fh.Reserved03 = Reader.ReadInt32();
 			fh.Reserved04 = Reader.ReadInt32();
 			fh.Reserved05 = Reader.ReadInt32();
@@ -229,7 +229,7 @@ namespace mfdb
 				fh.cletter[i] = Reader.ReadChar();
 			}
 			fh.sletter[fh.cntletter]='\0'; fh.cletter[fh.cntletter]='\0';
-			fh.Data = Reader.ReadChars(11);
+			fh.Date = Reader.ReadChars(11);
 		}
 
 		public virtual byte[] GetArrayType(){return atype;}
@@ -237,13 +237,13 @@ namespace mfdb
 		public virtual UInt16 GetNParameter(){ return fhead.qty;}
 		public virtual UInt16 GetNIndex(){ return fhead.index;}
 		/// <summary>
-		/// Maps n from 1 to 14 onto HashSeed and Reserved02 through Reserved14, widened to long;
-		/// any other n, including 0, gives 0.
+		/// Maps n from 1 to 14 onto HashSize, DataOffset and Reserved03 through Reserved14, widened to
+		/// long; any other n, including 0, gives 0.
 		/// </summary>
 		public virtual long GetVar(byte n){
 			switch(n){
-			case 1: return fhead.HashSeed;
-			case 2: return fhead.Reserved02;
+			case 1: return fhead.HashSize;
+			case 2: return fhead.DataOffset;
 			case 3: return fhead.Reserved03;
 			case 4: return fhead.Reserved04;
 			case 5: return fhead.Reserved05;
@@ -361,7 +361,7 @@ namespace mfdb
 			}
 		}
 		/// <summary>
-		/// Builds a tagged text dump of the header; Data and the letter tables are printed only up
+		/// Builds a tagged text dump of the header; Date and the letter tables are printed only up
 		/// to their first '\0'.
 		/// </summary>
 		public virtual void getinfo(out string s){
@@ -369,7 +369,7 @@ namespace mfdb
 				s+="<sign>\r\n";s+=fhead.sign;s+="\r\n</sign>\r\n";
 				s+="<ver>\r\n";s+=fhead.VersionPart1;s+=".";s+=fhead.VersionPart2;s+=".";
 				s+=fhead.VersionPart3;s+=".";s+=fhead.VersionPart4;s+="\r\n</ver>\r\n";
-				s+="<time>\r\n";s+=new string(fhead.Data, 0, wcslen(fhead.Data));s+="\r\n</time>\r\n";
+				s+="<time>\r\n";s+=new string(fhead.Date, 0, wcslen(fhead.Date));s+="\r\n</time>\r\n";
 				s+="<fsize>\r\n";s+=fhead.fsize;s+="\r\n</fsize>\r\n";
 				s+="<tsize>\r\n";s+=fhead.tsize;s+="\r\n</tsize>\r\n";
 				s+="<lang_id>\r\n";s+=fhead.lang_id;s+="\r\n</lang_id>\r\n";
@@ -403,7 +403,7 @@ namespace mfdb
 		/// objects; the match count is returned.
 		/// </summary>
 		public virtual int SearchItem(Char[] x, wbpar[] awb){
-		    int        hp = chash(x, fhead.HashSeed);
+		    int        hp = chash(x, fhead.HashSize);
 			UInt16     qty=0;
 			int        i, t;
 		    char[]     s;
@@ -440,7 +440,7 @@ namespace mfdb
 		/// and writes only awb[0].
 		/// </summary>
 		public virtual int SearchFirst(Char[] x, wbpar[] awb){
-		    int        hp = chash(x, fhead.HashSeed);
+		    int        hp = chash(x, fhead.HashSize);
 			UInt16     qty=0;
 			int        i, t;
 		    char[]     s;
@@ -515,15 +515,15 @@ namespace mfdb
 		public WordBucket[]  wbarray;
 
 		/// <summary>
-		/// Loads HashSeed buckets from hashptrs in order, trimming each stem to its length plus
+		/// Loads HashSize buckets from hashptrs in order, trimming each stem to its length plus
 		/// terminator; for example, a 5-char stem gets a 6-char array.
 		/// </summary>
 		public InMemoryWordHash(string fn):base(fn){
 			char[] s=new Char[255];
 			int i,j,t,l;
-			wbarray=new WordBucket[fhead.HashSeed]; // hash length (divisor)
+			wbarray=new WordBucket[fhead.HashSize]; // hash length (divisor)
 			lock(this){
-				for(i=0; i<fhead.HashSeed; i++){
+				for(i=0; i<fhead.HashSize; i++){
 					wbarray[i] = new WordBucket();
 					wbarray[i].qty = hashptrs[i].qty;
 					Reader.BaseStream.Seek((long)hashptrs[i].HashPointer, SeekOrigin.Begin);
@@ -558,7 +558,7 @@ namespace mfdb
 		/// Same matching and output rules as the stream version, read from the preloaded bucket.
 		/// </summary>
 		public override int SearchItem(Char[] x, wbpar[] awb){
-			int        hp=chash(x, fhead.HashSeed);
+			int        hp=chash(x, fhead.HashSize);
 			UInt16     qty=0;
 			Char[]     ws=new Char[255];
 
@@ -579,7 +579,7 @@ namespace mfdb
 			return qty;
 		}//SearchItem
 		public override int SearchFirst(Char[] x, wbpar[] awb){
-			int        hp=chash(x, fhead.HashSeed);
+			int        hp=chash(x, fhead.HashSize);
 			UInt16     qty=0;
 			Char[]     ws=new Char[255];
 			for(int i=0; i < wbarray[hp].qty; i++){
@@ -601,7 +601,7 @@ namespace mfdb
 		}//SearchFirst
 		/// <summary>
 		/// Same contract as the stream GetItem; hashptr indexes wbarray, so it must be below
-		/// HashSeed.
+		/// HashSize.
 		/// </summary>
 		public override int GetItem(int hashptr, wbpar awb){
 			UInt16  qty=0;
@@ -639,7 +639,7 @@ namespace mfdb
 		/// </summary>
 		public virtual int SearchItem(int x, int[] pt){
 			int ret=0;
-			long hp=lhash(x, fhead.HashSeed);
+			long hp=lhash(x, fhead.HashSize);
 			int[] aIt = null;
 			lock(this){
 				Reader.BaseStream.Seek((long)hashptrs[hp].HashPointer, SeekOrigin.Begin);
@@ -660,7 +660,7 @@ namespace mfdb
 		/// unchanged.
 		/// </summary>
 		public virtual int SearchFirst(int x, ref int pt){
-			long hp=lhash(x, fhead.HashSeed);
+			long hp=lhash(x, fhead.HashSize);
 			int[] aIt = null;
 
 			lock(this)
@@ -691,7 +691,7 @@ namespace mfdb
 			public int point;
 		}
 		/// <summary>
-		/// The bucket count comes from hashptrs.Length rather than HashSeed, and hashptrs is
+		/// The bucket count comes from hashptrs.Length rather than HashSize, and hashptrs is
 		/// dropped once every pair is loaded.
 		/// </summary>
 		public CMIhashMrph(string fn):base(fn){
@@ -716,7 +716,7 @@ namespace mfdb
 		/// </summary>
 		public override int SearchItem(int x, int[] pt){
 			int ret=0;
-			long hp=lhash(x, fhead.HashSeed);
+			long hp=lhash(x, fhead.HashSize);
 			lock(this){
 				for(int j=0; j < hashITable[hp].Length; j++){
 					if(hashITable[hp][j].Key==x){
@@ -728,7 +728,7 @@ namespace mfdb
 			return ret;
 		}//SearchItem
 		public override int SearchFirst(int x, ref int pt){
-			long hp=lhash(x, fhead.HashSeed);
+			long hp=lhash(x, fhead.HashSize);
 			lock(this){
 				for(int i=0; i < hashITable[hp].Length; i++){
 					if(hashITable[hp][i].Key==x){
