@@ -12,7 +12,7 @@ namespace mfdb
 		public CMPTypeMrph(string fn) : base(fn)
         		{
         		int i;
-        		ushort[] hashptrs;
+        		ushort[] ptrs;
         		int j,k,l;
 
             	lock (this) {        		
@@ -27,9 +27,9 @@ namespace mfdb
             				// Skips the stored ushort count, because qty is already taken from
             				// hashptrs.
             				Reader.BaseStream.Seek( 2,SeekOrigin.Current );
-            				hashptrs = new ushort[mtype[i].qty+2];
+            				ptrs = new ushort[mtype[i].qty+2];
             				for (j=0;j<(mtype[i].qty+2);j++)
-            					hashptrs[j] = Reader.ReadUInt16();
+            					ptrs[j] = Reader.ReadUInt16();
             				mtype[i].FlexEntries = new aflex[(int)mtype[i].qty];
             				for (j=0;j<(int)(mtype[i].qty);j++)
             					{
@@ -38,9 +38,9 @@ namespace mfdb
             					// uses ptrs[j+2], the end offset, since ptrs[j+1] there holds
             					// another value. The +1 leaves room for the terminating zero.
             					if (j==(int)(mtype[i].qty-1)) 
-            						mtype[i].FlexEntries[j].FlexChars = new char[hashptrs[j+2]-hashptrs[j]+1];
+            						mtype[i].FlexEntries[j].FlexChars = new char[ptrs[j+2]-ptrs[j]+1];
             					else
-            						mtype[i].FlexEntries[j].FlexChars = new char[hashptrs[j+1]-hashptrs[j]+1];
+            						mtype[i].FlexEntries[j].FlexChars = new char[ptrs[j+1]-ptrs[j]+1];
          			  			k=0;
          			  			while ((mtype[i].FlexEntries[j].FlexChars[k]=Reader.ReadChar())!=0)
          			  				k++;
