@@ -61,7 +61,7 @@ namespace Analyze
 				txtReader = new XmlTextReader(pathToFile);
 				
 				//создаем "проверяющий" XML-текст
-				Reader = new XmlValidatingReader((XmlReader)txtReader);
+				Reader = new XmlValidatingReader(txtReader);
 				//добавление схемы (документа с описанием правил проверки) в Reader
 				Reader.Schemas.Add(schemeCollection);
 				

@@ -76,7 +76,7 @@ namespace fdict
             int[] ns = null;
             System.Collections.ArrayList aa;
             System.Collections.ArrayList res = new System.Collections.ArrayList();
-            int k = frascross.searchParam((object)uni, ref als, ref ns);
+            int k = frascross.searchParam(uni, ref als, ref ns);
             // No index entry gives null rather than an empty list; callers must check for both.
             if (k == 0) return null;
             // Matches are walked from the last index down, so results come out in reverse order.
@@ -105,7 +105,7 @@ namespace fdict
 
         public bool exist(int uni)
         {
-            return frascross.existkey((object)uni);
+            return frascross.existkey(uni);
         }
 
         public COrderList getreestr()
@@ -122,7 +122,7 @@ namespace fdict
             System.Collections.ArrayList[] als = null;
             int[] ns = null;
             System.Collections.ArrayList aa;
-            int k = fras.searchParam((object)uni, ref als, ref ns);
+            int k = fras.searchParam(uni, ref als, ref ns);
             for (int i = k - 1; i >= 0; i--)
             {
                 aa = als[ns[i]];

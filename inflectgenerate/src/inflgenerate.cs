@@ -124,8 +124,8 @@ namespace inflectgenerate
 			wb.WordId=ind;flx.flexnum=0;
 			uamrph.getOrderWForm(ref cls,wb,flx);
 
-			word=new String(wb.wbase,0,((mfdb.CFHead)uamrph.WbHash).wcslen(wb.wbase));
-			tflx=new String(flx.flex,0,((mfdb.CFHead)uamrph.WbHash).wcslen(flx.flex));
+			word=new String(wb.wbase,0,uamrph.WbHash.wcslen(wb.wbase));
+			tflx=new String(flx.flex,0,uamrph.WbHash.wcslen(flx.flex));
 			word=word+tflx;
 			string semcomm="";
 			string parcomm="";
@@ -133,7 +133,7 @@ namespace inflectgenerate
 			string transabbr="";
 			
 			if(dicFlag==gldescript.gldesc.dic.TRANSCR_DIC &&
-				((mfdb.CFHead)mrph.WbHash).getLangID()==mfdb.TMorph.CLang.ANSI_UKR)
+				mrph.WbHash.getLangID()==mfdb.TMorph.CLang.ANSI_UKR)
 			{
 				if(wb.WordId==mfdb.TMorph.U_ZVUK_FL || wb.WordId==mfdb.TMorph.U_VYHUK_FL ||wb.WordId==mfdb.TMorph.U_SPOLUCH_FL ||
 					wb.WordId==mfdb.TMorph.U_PRYIMEN_FL)
@@ -469,7 +469,7 @@ namespace inflectgenerate
 			}
 			
 			string tword2=wrd;
-			uaccent.putAccent(ref tword2,wb.WordId,flx.GrammarCode,0,(ushort)wb.part,
+			uaccent.putAccent(ref tword2,wb.WordId,flx.GrammarCode,0,wb.part,
 				wb.typeacc,wb.Nominal);
 			if(dicFlag==gldescript.gldesc.dic.TRANSCR_DIC)
 			{
@@ -531,8 +531,8 @@ namespace inflectgenerate
 			uamrph.getOrderWForm(ref cls,wb,flx);
 			if(wb.Nominal==0)
 			{
-				word=new String(wb.wbase,0,((mfdb.CFHead)uamrph.WbHash).wcslen(wb.wbase));
-				string tflx=new String(flx.flex,0,((mfdb.CFHead)uamrph.WbHash).wcslen(flx.flex));
+				word=new String(wb.wbase,0,uamrph.WbHash.wcslen(wb.wbase));
+				string tflx=new String(flx.flex,0,uamrph.WbHash.wcslen(flx.flex));
 
 				word=word+tflx;
 
@@ -557,15 +557,15 @@ namespace inflectgenerate
 				}
 				if((flx.Sign & mfdb.TMorph.flx_irareg) <=0)
 				{
-					word=new String(wb.wbase,0,((mfdb.CFHead)uamrph.WbHash).wcslen(wb.wbase));
-					string tflx=new String(flx.flex,0,((mfdb.CFHead)uamrph.WbHash).wcslen(flx.flex));
+					word=new String(wb.wbase,0,uamrph.WbHash.wcslen(wb.wbase));
+					string tflx=new String(flx.flex,0,uamrph.WbHash.wcslen(flx.flex));
 
 					word=word+tflx;
 
-					uaccent.putAccent(ref word,0,flx.GrammarCode,homonym,(ushort)wb.part,
+					uaccent.putAccent(ref word,0,flx.GrammarCode,homonym,wb.part,
 						wb.typeacc,numcommon);
 
-					if(((mfdb.CFHead)uamrph.WbHash).fhead.lang_id==mfdb.TMorph.CLang.ANSI_UKR)
+					if(uamrph.WbHash.fhead.lang_id==mfdb.TMorph.CLang.ANSI_UKR)
 					{
 						string gram="";
 						if(pregr==flx.GrammarCode)
@@ -781,7 +781,7 @@ namespace inflectgenerate
 			int i;
 			for(i=0;i<count;i++)
 			{
-				flist=(ArrayList)indexlist[li[i]];
+				flist=indexlist[li[i]];
 				if(flist!=null)
 				{
 					f6=new string((char[])flist[2],0,((char[])flist[2]).Length -1);
@@ -806,7 +806,7 @@ namespace inflectgenerate
 			int i;
 			for(i=0;i<count;i++)
 			{
-				flist=(ArrayList)indexlist[li[i]];
+				flist=indexlist[li[i]];
 				if(flist!=null)
 				{
 					return new string((char[])flist[1],0,((char[])flist[1]).Length -1);
@@ -828,7 +828,7 @@ namespace inflectgenerate
 			int i;
 			for(i=0;i<count;i++)
 			{
-				flist=(ArrayList)indexlist[li[i]];
+				flist=indexlist[li[i]];
 				if(flist!=null)
 				{
 					return new string((char[])flist[1],0,((char[])flist[1]).Length -1);

@@ -259,7 +259,7 @@ namespace lib5
 				return "";
 			string s = new string(pwb.wbase, 0, mrph.WbHash.wcslen(pwb.wbase));
 			s += (pc.type != 0 ? new string(pfx.flex, 0, mrph.WbHash.wcslen(pfx.flex)) : "");
-			accent.putAccent(ref s, id, pfx.GrammarCode, 0, (ushort)pwb.part, pwb.typeacc, pwb.Nominal);
+			accent.putAccent(ref s, id, pfx.GrammarCode, 0, pwb.part, pwb.typeacc, pwb.Nominal);
 			return s;
 		}
 
@@ -405,7 +405,7 @@ namespace lib5
 				return null;
 			// Articles are appended in reverse order of the returned list, each followed by a
 			// rule; an empty or missing list yields null instead of a page.
-			for(int i = (int)(artl.Count - 1);i >= 0;i--)
+			for(int i = artl.Count - 1;i >= 0;i--)
 			{
 				sb.Append((string)artl[i]);
 				sb.Append("<br><hr><br>");
@@ -441,7 +441,7 @@ namespace lib5
 			phrasdict.phraseology ph;
 			// Each phraseology becomes a clickable block whose link carries its article id as an
 			// app: URL; as above, the list is emitted last to first.
-			for(int i = (int)(phras.Count - 1);i >= 0;i--)
+			for(int i = phras.Count - 1;i >= 0;i--)
 			{
 				art += "<div class = 'blackT' onMouseOver=\"className='blueT'\" onMouseOut=\"className='blackT'\"";
 				art += "title=\"Нати́сніть ми́шею\">\r\n";
@@ -653,7 +653,7 @@ namespace lib5
 			wbpar pwb = new wbpar();
 			PackedFlex pfx = new PackedFlex();
 			ArrayList t = new ArrayList();
-			mrph.WbHash.CopyChars(ref pwf.WordChars, w.ToString());
+			mrph.WbHash.CopyChars(ref pwf.WordChars, w);
 			int wid = mrph.SearchWFormOne(pwf);
 			// An id of 0 or below means the word form was not found, and the result is an empty
 			// string.

@@ -30,7 +30,7 @@ namespace mfcls
 			PackedFlex flex = new PackedFlex();
 			wbpar wb = new wbpar();
 
-			((CFHead)mrph.WbHash).CopyChars(ref wr[0].WordChars, word);
+			mrph.WbHash.CopyChars(ref wr[0].WordChars, word);
 			num = mrph.SearchWForm(wr);
 			if (num > 0)
 			{

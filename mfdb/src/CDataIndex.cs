@@ -56,7 +56,7 @@ namespace mfdb
 
 			// The key type comes from the type of the indexed column: 10 is text, and 1 to 8 are
 			// integer widths.
-			ktype = HashStore.atype[(int)HashStore.fhead.index];
+			ktype = HashStore.atype[HashStore.fhead.index];
 		}
 
 		public CDataIndex(CRawDB rdb, string fni, int pload)
@@ -78,7 +78,7 @@ namespace mfdb
 				throw e;
 			}
 
-			ktype = HashStore.atype[(int)HashStore.fhead.index];
+			ktype = HashStore.atype[HashStore.fhead.index];
 		}
 
 		/// <summary>

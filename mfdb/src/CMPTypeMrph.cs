@@ -30,14 +30,14 @@ namespace mfdb
             				ptrs = new ushort[mtype[i].qty+2];
             				for (j=0;j<(mtype[i].qty+2);j++)
             					ptrs[j] = Reader.ReadUInt16();
-            				mtype[i].FlexEntries = new aflex[(int)mtype[i].qty];
-            				for (j=0;j<(int)(mtype[i].qty);j++)
+            				mtype[i].FlexEntries = new aflex[mtype[i].qty];
+            				for (j=0;j<mtype[i].qty;j++)
             					{
             					mtype[i].FlexEntries[j] = new aflex();
             					// The offsets give each string's length in chars. The last string
             					// uses ptrs[j+2], the end offset, since ptrs[j+1] there holds
             					// another value. The +1 leaves room for the terminating zero.
-            					if (j==(int)(mtype[i].qty-1)) 
+            					if (j==mtype[i].qty-1) 
             						mtype[i].FlexEntries[j].FlexChars = new char[ptrs[j+2]-ptrs[j]+1];
             					else
             						mtype[i].FlexEntries[j].FlexChars = new char[ptrs[j+1]-ptrs[j]+1];
@@ -45,7 +45,7 @@ namespace mfdb
          			  			while ((mtype[i].FlexEntries[j].FlexChars[k]=Reader.ReadChar())!=0)
          			  				k++;
             					}
-            				for (j=0,l=(int)mtype[i].qty;j<l;j++)
+            				for (j=0,l=mtype[i].qty;j<l;j++)
             					{
             				    	mtype[i].FlexEntries[j].flexnum = Reader.ReadUInt16();
             				        	mtype[i].FlexEntries[j].GrammarCode = Reader.ReadUInt16();

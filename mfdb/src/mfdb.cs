@@ -257,7 +257,7 @@ namespace mfdb
 			case 13: return fhead.Reserved13;
 			case 14: return fhead.Reserved14;
 			}
-			return (long)0;
+			return 0;
 		}
 		public virtual long GetRoot(){return fhead.root;}
 
@@ -412,7 +412,7 @@ namespace mfdb
 			// The lock keeps the seek and the reads after it together, since every method moves
 			// the same Reader position.
 			lock(this){
-				Reader.BaseStream.Seek((long)hashptrs[hp].HashPointer, SeekOrigin.Begin);
+				Reader.BaseStream.Seek(hashptrs[hp].HashPointer, SeekOrigin.Begin);
 				int ln = hashptrs[hp].Length;			
 				ws=new Char[255];
 				s = new char[255];
@@ -447,7 +447,7 @@ namespace mfdb
 		    char[]     ws;
 			
 			lock(this){
-				Reader.BaseStream.Seek((long)hashptrs[hp].HashPointer, SeekOrigin.Begin);
+				Reader.BaseStream.Seek(hashptrs[hp].HashPointer, SeekOrigin.Begin);
 				int ln = hashptrs[hp].Length;			
 				ws=new char[255];
 				s = new char[255];
@@ -486,7 +486,7 @@ namespace mfdb
 			char[]  s = new char[255];
 
 			lock(this){
-				Reader.BaseStream.Seek((long)hashptrs[hashptr].HashPointer, SeekOrigin.Begin);
+				Reader.BaseStream.Seek(hashptrs[hashptr].HashPointer, SeekOrigin.Begin);
 				for(i=0; i<hashptrs[hashptr].qty; i++){
 					t=0;
 					while((s[t]=Reader.ReadChar())!=0) t++;
@@ -526,7 +526,7 @@ namespace mfdb
 				for(i=0; i<fhead.HashSize; i++){
 					wbarray[i] = new WordBucket();
 					wbarray[i].qty = hashptrs[i].qty;
-					Reader.BaseStream.Seek((long)hashptrs[i].HashPointer, SeekOrigin.Begin);
+					Reader.BaseStream.Seek(hashptrs[i].HashPointer, SeekOrigin.Begin);
 					wbarray[i].awbs = new ManagedWordEntry[wbarray[i].qty];
 					for(j=0; j<wbarray[i].qty; j++){
 						wbarray[i].awbs[j] = new ManagedWordEntry();
@@ -642,7 +642,7 @@ namespace mfdb
 			long hp=lhash(x, fhead.HashSize);
 			int[] aIt = null;
 			lock(this){
-				Reader.BaseStream.Seek((long)hashptrs[hp].HashPointer, SeekOrigin.Begin);
+				Reader.BaseStream.Seek(hashptrs[hp].HashPointer, SeekOrigin.Begin);
 				aIt = new int[hashptrs[hp].qty*2];
 				for(int j=0; j < hashptrs[hp].qty*2; j++)
 					aIt[j]=Reader.ReadInt32();
@@ -665,7 +665,7 @@ namespace mfdb
 
 			lock(this)
 			{
-				Reader.BaseStream.Seek((long)hashptrs[hp].HashPointer, SeekOrigin.Begin);
+				Reader.BaseStream.Seek(hashptrs[hp].HashPointer, SeekOrigin.Begin);
 				aIt = new int[hashptrs[hp].qty*2];
 				for(int j=0; j < hashptrs[hp].qty*2; j++)
 					aIt[j]=Reader.ReadInt32();
@@ -698,7 +698,7 @@ namespace mfdb
 			hashITable=new ihash[hashptrs.Length][];
 			for(int i=0;i<hashptrs.Length;i++){
 				hashITable[i]=new ihash[hashptrs[i].qty];
-				Reader.BaseStream.Seek((long)hashptrs[i].HashPointer, SeekOrigin.Begin);
+				Reader.BaseStream.Seek(hashptrs[i].HashPointer, SeekOrigin.Begin);
 				for(int j=0; j < hashptrs[i].qty; j++){
 					hashITable[i][j].Key = Reader.ReadInt32();  
 					hashITable[i][j].point = Reader.ReadInt32(); 

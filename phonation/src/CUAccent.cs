@@ -149,7 +149,7 @@ namespace phonation {
             // the accent-type table; the mapping depends on the table's language (1049 Russian,
             // 1058 Ukrainian), and grammemes not listed pass through unchanged.
             if (part == 35) {
-                switch (((CFHead)atype.RawStore).getLangID()) {
+                switch (atype.RawStore.getLangID()) {
                     case 1049:// Русский
                         switch (gram0) {
                             case 14:
@@ -259,7 +259,7 @@ namespace phonation {
                     if (ac_arr[0] == 0) {
                         // No stored position: the mark goes right after the first vowel, since the
                         // combining stress mark must follow the letter it stresses.
-                        wrd = wrd.Insert(GetVocal(wrd.ToString(), 1) + 1, "́");//insert accent
+                        wrd = wrd.Insert(GetVocal(wrd, 1) + 1, "́");//insert accent
                     }
                     else {
                         p_gram1 = 0;
@@ -287,7 +287,7 @@ namespace phonation {
             // position. GetVocal also returns 0 for a vowel at index 0, so the first letter is
             // checked before the word is taken to have no vowel.
             if (ac_arr[0] == 0) {  // если задано фиксированное ударение 
-                byte pos = ((byte)GetVocal(wrd.ToString(), 1));
+                byte pos = ((byte)GetVocal(wrd, 1));
                 if (pos == 0 && InVocal(wrd[0]) < 0) {
                     return 2; // в слове нет
                 }
@@ -405,7 +405,7 @@ namespace phonation {
             PackedFlex flx = new PackedFlex();
             wbpar pp = new wbpar();
 
-            ((CFHead)(this.mrph.WbHash)).CopyChars(ref wf[0].WordChars, str.ToString());
+            this.mrph.WbHash.CopyChars(ref wf[0].WordChars, str);
             p_r0 = mrph.SearchWForm(wf);
             if (p_r0 > 0) {
                 string wrd; int k;
@@ -490,7 +490,7 @@ namespace phonation {
             PackedFlex flx = new PackedFlex();
             wbpar pp = new wbpar();
 
-            ((CFHead)(this.mrph.WbHash)).CopyChars(ref wf[0].WordChars, str.ToString());
+            this.mrph.WbHash.CopyChars(ref wf[0].WordChars, str);
             p_r0 = mrph.SearchWForm(wf);
             if (p_r0 > 0) {
 
@@ -513,7 +513,7 @@ namespace phonation {
                     if (flexparam > 0) {
                         // Only the first matching row is used; columns 1..5 hold the five
                         // minimal-stress limits.
-                        td = (ArrayList)ak[ai[0]];
+                        td = ak[ai[0]];
                         transcr_flex[0] = (sbyte)td[1];
                         transcr_flex[1] = (sbyte)td[2];
                         transcr_flex[2] = (sbyte)td[3];
@@ -527,7 +527,7 @@ namespace phonation {
                     }
                     if (flexparam > 0) {
                         // Columns 1..2 of the irregular-stress row fill slots 5 and 6.
-                        td = (ArrayList)ak[ai[0]];
+                        td = ak[ai[0]];
                         transcr_flex[5] = (sbyte)td[1];
                         transcr_flex[6] = (sbyte)td[2];
                     }
@@ -601,7 +601,7 @@ namespace phonation {
             }
 
             if (flexparam > 0) {
-                td = (ArrayList)ak[ai[0]];
+                td = ak[ai[0]];
 
                 for (int k = 0; k < 5; k++) {
                     // Unlike tAccent, a minimal-stress value of 127 is treated as "no limit" and
@@ -619,7 +619,7 @@ namespace phonation {
             }
 
             if (flexparam > 0) {
-                td = (ArrayList)ak[ai[0]];
+                td = ak[ai[0]];
                 transcr_flex[5] = (sbyte)td[1];
                 transcr_flex[6] = (sbyte)td[2];
             }
