@@ -29,7 +29,6 @@ namespace cmpct
 				int bufsize = BitConverter.ToInt32(buffer, 0);
 
 				int p = 0;
-				int q = 0;
 
 				using (MemoryStream outms = new MemoryStream())
 				{
@@ -42,7 +41,6 @@ namespace cmpct
 
 						outms.Write(chunk, 0, r);
 						p += r;
-						q += r;
 					}
 
 					// A stored size that disagrees with the decompressed byte count throws instead

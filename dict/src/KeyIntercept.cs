@@ -91,7 +91,6 @@ namespace dict
             // Check for Key sequence
             if (Sequence.Count >= keys.Length)
             {
-                n = this.Sequence.Count;
                 bool ok = true;
 
                 for (int k = 0; k < keys.Length; k++)

@@ -41,7 +41,6 @@ namespace inflectgenerate
 
 			this.GetHead(out blank,fstyle);
 
-			int k=ns.Count;
 			foreach(int num in ns)
 			{
 				item=wblank;
@@ -119,14 +118,9 @@ namespace inflectgenerate
 			mfdb.wbpar wb=new mfdb.wbpar();
 			mfdb.PackedFlex flx=new mfdb.PackedFlex();
 
-			string word="";
-			string tflx="";
 			wb.WordId=ind;flx.flexnum=0;
 			uamrph.getOrderWForm(ref cls,wb,flx);
 
-			word=new String(wb.wbase,0,uamrph.WbHash.wcslen(wb.wbase));
-			tflx=new String(flx.flex,0,uamrph.WbHash.wcslen(flx.flex));
-			word=word+tflx;
 			string semcomm="";
 			string parcomm="";
 			
@@ -442,7 +436,6 @@ namespace inflectgenerate
 
 			}
 			string transcr="";
-			semcomm="";
 			semcomm=getsemcomm(ind,out parcomm,out transabbr).
 				Replace(@"""","\u0301");
 			parcomm=parcomm.Replace(@"""","\u0301");
@@ -514,13 +507,9 @@ namespace inflectgenerate
 		public void formInflection(ref string blank,ref string rodv,int indx,
 			gldescript.gldesc.dic	dicFlag)
 		{
-			mfdb.WordForm gl=new mfdb.WordForm();
-			mfdb.WordForm glb=new mfdb.WordForm();
 			mfdb.PartClassInfo cls=new mfdb.PartClassInfo();
 			mfdb.wbpar wb=new mfdb.wbpar();
-			mfdb.wbpar wbt=new mfdb.wbpar();
 			mfdb.PackedFlex flx=new mfdb.PackedFlex();
-			mfdb.PackedFlex flxb=new mfdb.PackedFlex();
 			wb.WordId=indx;
 			byte homonym=0;
 			int numcommon=0;
@@ -774,7 +763,6 @@ namespace inflectgenerate
 
 			ArrayList[] indexlist=null;
 			int[] li=null;
-			ArrayList wlist=new ArrayList();
 			ArrayList flist;
 			int count=this.semcomm.searchParam(uni,ref indexlist,ref li);
 			if(count==0) return "";
@@ -799,7 +787,6 @@ namespace inflectgenerate
 
 			ArrayList[] indexlist=null;
 			int[] li=null;
-			ArrayList wlist=new ArrayList();
 			ArrayList flist;
 			int count=this.pcomm.searchParam((short)uni,ref indexlist,ref li);
 			if(count==0) return "";
@@ -821,7 +808,6 @@ namespace inflectgenerate
 
 			ArrayList[] indexlist=null;
 			int[] li=null;
-			ArrayList wlist=new ArrayList();
 			ArrayList flist;
 			int count=this.transabbr.searchParam(uni,ref indexlist,ref li);
 			if(count==0) return "";

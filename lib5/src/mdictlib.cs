@@ -424,8 +424,6 @@ namespace lib5
 			if(phras == null || phras.Count == 0)
 				return null;
 
-			phrasdict.phraseology ph = (phrasdict.phraseology)phras[0];
-
 			return null;
 		}
 
@@ -652,7 +650,6 @@ namespace lib5
 			pc = new PartClassInfo();
 			wbpar pwb = new wbpar();
 			PackedFlex pfx = new PackedFlex();
-			ArrayList t = new ArrayList();
 			mrph.WbHash.CopyChars(ref pwf.WordChars, w);
 			int wid = mrph.SearchWFormOne(pwf);
 			// An id of 0 or below means the word form was not found, and the result is an empty

@@ -577,7 +577,6 @@ namespace mfdb
 				ArrayList pc2 = null;
 				int[] ps = null;
 				kk = WbNullIndex.searchParam(par, ref pc1, ref ps);
-				int kh = WbHash.whash("", (int)WbHash.GetVar(1));
 				for (int i = 0; i < kk; i++)
 				{
 					pc2 = pc1[ps[i]];

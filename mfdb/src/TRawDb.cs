@@ -330,8 +330,7 @@ namespace mfdb
 			// Encoding.Unicode makes ReadChars take two bytes per character.
 			Open(fn);
 			Reader.BaseStream.Seek(0, SeekOrigin.Begin);
-			Byte[] blk = new Byte[Reader.BaseStream.Length];
-			blk = Reader.ReadBytes((int)Reader.BaseStream.Length);
+			Byte[] blk = Reader.ReadBytes((int)Reader.BaseStream.Length);
 			mp = new MemoryStream(blk);
 			System.Text.Encoding enc = Encoding.Unicode;
 			mr = new BinaryReader(mp, enc);

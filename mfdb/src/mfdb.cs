@@ -413,7 +413,6 @@ namespace mfdb
 			// the same Reader position.
 			lock(this){
 				Reader.BaseStream.Seek(hashptrs[hp].HashPointer, SeekOrigin.Begin);
-				int ln = hashptrs[hp].Length;			
 				ws=new Char[255];
 				s = new char[255];
 				for(i=0; i < hashptrs[hp].qty; i++){
@@ -448,7 +447,6 @@ namespace mfdb
 			
 			lock(this){
 				Reader.BaseStream.Seek(hashptrs[hp].HashPointer, SeekOrigin.Begin);
-				int ln = hashptrs[hp].Length;			
 				ws=new char[255];
 				s = new char[255];
 				for(i=0; i < hashptrs[hp].qty; i++){
