@@ -23,7 +23,7 @@ namespace dict
         /// released. k1 must stay down throughout, because releasing both keys resets Sequence
         /// before the check.
         /// </summary>
-        int[] keys = { 17, 67, -67, 67, -67 };
+        int[] keys = { k1, k2, -k2, k2, -k2 };
 
         System.EventHandler intercepted;
 

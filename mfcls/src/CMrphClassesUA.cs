@@ -8,9 +8,9 @@ namespace mfcls
 	/// </summary>
 	public class CMrphClassesUA : CMrphClasses
 	{
-		public CMrphClassesUA(TMorph mptr) : base(1058, mptr)
+		public CMrphClassesUA(TMorph mptr) : base(TMorph.CLang.ANSI_UKR, mptr)
 		{
-			lang_id = 1058;
+			lang_id = TMorph.CLang.ANSI_UKR;
 			mrph = mptr;
 		}
 
@@ -23,33 +23,33 @@ namespace mfcls
 			switch (part)
 			{
 				// A flag byte of 0x80 or more selects the second letter of the pair.
-				case 35:
+				case TMorph.P_D_S:
 					if (inf < 0x80) cls = "V";
 					else            cls = "W";
 
 					diesldok_code(flex, ref cls);
 					break;
-				case 36:
+				case TMorph.P_D_N:
 					// The value 0x080 is 128, the same limit as in case 35.
 					if (inf < 0x080) cls = "U";
 					else             cls = "Y";
 					dieslnedok_code(flex, ref cls);
 					break;
-				case 37:
+				case TMorph.P_D_NS:
 					// A flex number gets the U/V pair of codes in dieslnd1_code, or the Y/W pair
 					// in dieslnd2_code, so one part yields both.
 					if (inf < 0x080) dieslnd1_code(flex, ref cls);
 					else             dieslnd2_code(flex, ref cls);
 					break;
-				case 10:
+				case TMorph.P_D_P:
 					cls = "B";
 					prikm_code(flex, ref cls);
 					break;
-				case 11:
-				case 17:
-				case 25:
-				case 28:
-				case 29:
+				case TMorph.P_P:
+				case TMorph.P_P_MNOG:
+				case TMorph.P_P_ST:
+				case TMorph.P_P_NAI_ST:
+				case TMorph.P_P_PRIS:
 					cls = "A";
 					prikm_code(flex, ref cls);
 					break;
@@ -59,38 +59,38 @@ namespace mfcls
 				case 98:
 					cls = "AZ";
 					break;
-				case 7:
-				case 8:
+				case TMorph.P_I_M:
+				case TMorph.P_I_M_L:
 					// Only a flag value of exactly 1 selects the first letter, while any other
 					// value, including 0, takes the second.
 					if (inf == 1) cls = "J";
 					else          cls = "M";
 					imen_code(flex, ref cls);
 					break;
-				case 5:
-				case 6:
+				case TMorph.P_I_F:
+				case TMorph.P_I_F_L:
 					if (inf == 1) cls = "G";
 					else          cls = "F";
 					imen_code(flex, ref cls);
 					break;
-				case 13:
-				case 55:
+				case TMorph.P_I_SER:
+				case TMorph.P_I_SER_L:
 					if (inf == 1) cls = "K";
 					else          cls = "N";
 					imen_code(flex, ref cls);
 					break;
-				case 14:
-				case 27:
+				case TMorph.P_I_MNOG_A:
+				case TMorph.P_I_MNOG_A_FL:
 					if (inf == 1) cls = "L";
 					else          cls = "I";
 					imenmn_code(flex, ref cls);
 					break;
-				case 21:
-				case 24:
+				case TMorph.P_I_M_F:
+				case TMorph.P_I_F_M_L:
 				// Each of these parts gets two codes built from one flex number, so a form counts
 				// in both noun groups.
-				case 38:
-				case 39:
+				case TMorph.P_I_M_F_o:
+				case TMorph.P_I_F_M_o:
 					if (inf == 1) cls = "J";
 					else          cls = "M";
 					imen_code(flex, ref cls);
@@ -98,8 +98,8 @@ namespace mfcls
 					else          cls += "F";
 					imen_code(flex, ref cls);
 					break;
-				case 22:
-				case 40:
+				case TMorph.P_I_M_SER_L:
+				case TMorph.P_I_M_SER:
 					if (inf == 1) cls = "J";
 					else          cls = "M";
 					imen_code(flex, ref cls);
@@ -107,8 +107,8 @@ namespace mfcls
 					else          cls += "N";
 					imen_code(flex, ref cls);
 					break;
-				case 23:
-				case 41:
+				case TMorph.P_I_F_SER_L:
+				case TMorph.P_I_F_SER:
 					if (inf == 1) cls = "G";
 					else          cls = "F";
 					imen_code(flex, ref cls);
@@ -116,8 +116,8 @@ namespace mfcls
 					else          cls += "N";
 					imen_code(flex, ref cls);
 					break;
-				case 15:
-				case 64:
+				case TMorph.P_Z:
+				case TMorph.P_Z_P:
 					cls = "O";
 					zaimm_code(flex, ref cls);
 					break;
@@ -142,28 +142,28 @@ namespace mfcls
 					cls = "R";
 					prikm_code(flex, ref cls);
 					break;
-				case 9:
-				case 18:
-				case 19:
+				case TMorph.P_K_POR:
+				case TMorph.P_K_TYPE1:
+				case TMorph.P_K_TYPE2:
 					cls = "H";
 					prikm_code(flex, ref cls);
 					break;
-				case 32:
+				case TMorph.P_M_F1:
 					prizv1_code(flex, ref cls);
 					break;
-				case 33:
+				case TMorph.P_M_F2:
 					prizv2_code(flex, ref cls);
 					break;
-				case 34:
+				case TMorph.P_M_F:
 					prizv_code(flex, ref cls);
 					break;
-				case 71:
+				case TMorph.P_PRISL:
 					cls = "T0";
 					break;
-				case 76:
+				case TMorph.P_VSTAVNE:
 					cls = "X0";
 					break;
-				case 75:
+				case TMorph.P_PRYIMEN:
 					// The tests run in order and later set bits overwrite earlier ones, so the
 					// highest set bit of 0x01 to 0x10 decides. A value with none of these bits and
 					// not zero leaves the result empty.
@@ -174,7 +174,7 @@ namespace mfcls
 					if ((inf & 0x10) != 0) cls = "PE";
 					if (inf == 0) cls = "P0";
 					break;
-				case 73:
+				case TMorph.P_SPOLUCH:
 					switch (inf)
 					{
 						case 0x01: cls = "SS"; break;
@@ -184,13 +184,13 @@ namespace mfcls
 						default:   cls = "S0"; break;
 					}
 					break;
-				case 74:
+				case TMorph.P_VYHUK:
 					cls = "Z0";
 					break;
-				case 72:
+				case TMorph.P_CHASTKA:
 					cls = "N0";
 					break;
-				case 79:
+				case TMorph.P_ABBR:
 					cls = "2A";
 					break;
 			}

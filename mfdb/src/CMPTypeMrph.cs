@@ -147,8 +147,8 @@ namespace mfdb
   		}
 
   		/// <summary>
-  		/// Returns only the first matching record whose sgn bit 2 is clear. Unlike the file-based
-  		/// version, matches with the bit set are never written to flx.
+  		/// Returns only the first matching record whose Sign lacks flx_irareg. Unlike the file-based
+  		/// version, matches with it set are never written to flx.
   		/// </summary>
   		public override int SearchFlexOrf( ref PartClassInfo pc,
   							      PackedFlex[] flx )
@@ -182,7 +182,7 @@ namespace mfdb
   					(m) = n-1;
             			continue;
             			}
-  				if ((mtype[pc.type-1].FlexEntries[n].Sign&2)==0) {
+  				if ((mtype[pc.type-1].FlexEntries[n].Sign&TMorph.flx_irareg)==0) {
             			flx[j].flexnum = mtype[pc.type-1].FlexEntries[n].flexnum;
             			flx[j].GrammarCode = mtype[pc.type-1].FlexEntries[n].GrammarCode;
             			flx[j].FlagValue = mtype[pc.type-1].FlexEntries[n].FlagValue;
@@ -195,7 +195,7 @@ namespace mfdb
   					prepcmp( fl1,mtype[pc.type-1].FlexEntries[i].FlexChars );
   					if (CompareChars(fl0,fl1) != 0)
   						break;
-  					if ((mtype[pc.type-1].FlexEntries[i].Sign&2) == 0) {
+  					if ((mtype[pc.type-1].FlexEntries[i].Sign&TMorph.flx_irareg) == 0) {
             				flx[j].flexnum = mtype[pc.type-1].FlexEntries[i].flexnum;
             				flx[j].GrammarCode = mtype[pc.type-1].FlexEntries[i].GrammarCode;
             				flx[j].FlagValue = mtype[pc.type-1].FlexEntries[i].FlagValue;
@@ -209,7 +209,7 @@ namespace mfdb
   						prepcmp( fl1,mtype[pc.type-1].FlexEntries[i].FlexChars );
   						if (CompareChars(fl0,fl1) != 0)
   							break;
-  						if ((mtype[pc.type-1].FlexEntries[i].Sign&2) == 0) {
+  						if ((mtype[pc.type-1].FlexEntries[i].Sign&TMorph.flx_irareg) == 0) {
             				flx[j].flexnum = mtype[pc.type-1].FlexEntries[i].flexnum;
             				flx[j].GrammarCode = mtype[pc.type-1].FlexEntries[i].GrammarCode;
             				flx[j].FlagValue = mtype[pc.type-1].FlexEntries[i].FlagValue;
@@ -218,7 +218,7 @@ namespace mfdb
   						return j;
   					}
   					}
-  				// If no match has bit 2 clear, the result is 0.
+  				// If every match has flx_irareg set, the result is 0.
   				break;
   			}
   		    	return j;

@@ -138,8 +138,8 @@ namespace mfdb
 		}
 		
 		/// <summary>
-		/// Like SearchFlex, but stops at the first matching record whose sgn bit 2 is clear and
-		/// returns that single record. Matches with the bit set are kept in flx and counted.
+		/// Like SearchFlex, but stops at the first matching record whose Sign lacks flx_irareg and
+		/// returns that single record. Matches with it set are kept in flx and counted.
 		/// </summary>
 		public virtual int SearchFlexOrf( ref PartClassInfo pc,
 									      PackedFlex[] flx )
@@ -200,9 +200,9 @@ namespace mfdb
 					flx[j].GrammarCode = Reader.ReadUInt16();
 					flx[j].FlagValue = Reader.ReadInt32();
 					flx[j].Sign = Reader.ReadByte();
-					// A record with bit 2 clear ends the search at once with the records gathered
+					// A record without flx_irareg ends the search at once with the records gathered
 					// so far.
-					if ((flx[j].Sign&2) == 0) {
+					if ((flx[j].Sign&TMorph.flx_irareg) == 0) {
 						j++;
 						return j;
 						}
@@ -219,7 +219,7 @@ namespace mfdb
 						flx[j].GrammarCode = Reader.ReadUInt16();
 						flx[j].FlagValue = Reader.ReadInt32();
 						flx[j].Sign = Reader.ReadByte();
-						if ((flx[j].Sign&2) == 0) {
+						if ((flx[j].Sign&TMorph.flx_irareg) == 0) {
 							j++;
 							return j;
 							}
@@ -237,7 +237,7 @@ namespace mfdb
     					flx[j].GrammarCode = Reader.ReadUInt16();
     					flx[j].FlagValue = Reader.ReadInt32();
     					flx[j].Sign = Reader.ReadByte();
-    					if ((flx[j].Sign&2) == 0) {
+    					if ((flx[j].Sign&TMorph.flx_irareg) == 0) {
     						j++;
     						return j;
     						}
@@ -379,7 +379,7 @@ lock (this) {
     				l = Reader.ReadUInt16();
     				if (flx[0].GrammarCode != l)
     				 	{
-    						// Skips f4 and sgn (5 bytes) of a record whose gr does not match.
+    						// Skips FlagValue and Sign (5 bytes) of a record whose GrammarCode does not match.
     						Reader.BaseStream.Seek( 5,SeekOrigin.Current );
     						continue;
     						}

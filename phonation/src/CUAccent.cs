@@ -148,7 +148,7 @@ namespace phonation {
             // For part of speech 35 the grammeme is renumbered so it matches the numbering used in
             // the accent-type table; the mapping depends on the table's language (1049 Russian,
             // 1058 Ukrainian), and grammemes not listed pass through unchanged.
-            if (part == 35) {
+            if (part == TMorph.P_D_S) {
                 switch (atype.RawStore.getLangID()) {
                     case 1049:// Русский
                         switch (gram0) {
@@ -205,7 +205,7 @@ namespace phonation {
                                 break;
                         }
                         break;
-                    case 1058:// Украинский
+                    case TMorph.CLang.ANSI_UKR:// Украинский
                         switch (gram0) {
                             case 5:
                                 gram0 = 11;
@@ -445,7 +445,7 @@ namespace phonation {
                         res[i].Word = wrd;
                     }
                     else {
-                        if (pp.part == 79) {//Aббревиатура
+                        if (pp.part == TMorph.P_ABBR) {//Aббревиатура
                             putAccent(ref wrd, uni_ind, gram, nbgram, part, actype, accent);
                             res[i].Word = wrd;
                         }
@@ -560,7 +560,7 @@ namespace phonation {
                     }
                     else {
                         // For abbreviations (part 79) the word is stressed but not transcribed.
-                        if (pp.part == 79) {//Aббревиатура
+                        if (pp.part == TMorph.P_ABBR) {//Aббревиатура
                             putAccent(ref wrd, uni_ind, gram, nbgram, part, actype, accent);
                             res[i].Word = wrd;
                         }
