@@ -580,8 +580,8 @@ namespace lib5
 				string w = "";
 				ArrayList r = new ArrayList(256);
 				morphstr ms;
-				string ruralph = "АБВГҐДЕЄЖЗИІЇЙКЛМНОПРСТУФХЦЧШЩЮЯьабвгґдеєжзиіїйклмнопрстуфхцчшщюяь";
-				Analyze.TxtParser tp = new Analyze.TxtParser(ruralph);
+				string alphabet = "АБВГҐДЕЄЖЗИІЇЙКЛМНОПРСТУФХЦЧШЩЮЯьабвгґдеєжзиіїйклмнопрстуфхцчшщюяь";
+				Analyze.TxtParser tp = new Analyze.TxtParser(alphabet);
 				tp.InitStr(text);
 				int type;
 				CMrphClasses cmc = new CMrphClassesUA(mrph);
@@ -674,8 +674,8 @@ namespace lib5
 				long ofs = 0;
 				string word = "";
 				string single_output_text = "";
-				string delimeters = "АБВГҐДЕЄЖЗИІЇЙКЛМНОПРСТУФХЦЧШЩЮЯьабвгґдеєжзиіїйклмнопрстуфхцчшщюяь";
-				Analyze.TxtParser tp = new Analyze.TxtParser(delimeters);
+				string alphabet = "АБВГҐДЕЄЖЗИІЇЙКЛМНОПРСТУФХЦЧШЩЮЯьабвгґдеєжзиіїйклмнопрстуфхцчшщюяь";
+				Analyze.TxtParser tp = new Analyze.TxtParser(alphabet);
 				tp.InitStr(text);
 				int type;
 				// The accent engine fills at most these 128 preallocated slots per word.
@@ -785,8 +785,8 @@ namespace lib5
 				long ofs = 0;
 				string word = "";
 				string single_output_text = "";
-				string delimeters = "АБВГҐДЕЄЖЗИІЇЙКЛМНОПРСТУФХЦЧШЩЮЯьабвгґдеєжзиіїйклмнопрстуфхцчшщюяь";
-				Analyze.TxtParser tp = new Analyze.TxtParser(delimeters);
+				string alphabet = "АБВГҐДЕЄЖЗИІЇЙКЛМНОПРСТУФХЦЧШЩЮЯьабвгґдеєжзиіїйклмнопрстуфхцчшщюяь";
+				Analyze.TxtParser tp = new Analyze.TxtParser(alphabet);
 				tp.InitStr(text);
 				int type;
 				t_word[] res = new t_word[128];
