@@ -39,9 +39,9 @@ namespace mfdb
 
 		public int lang_id;
 
-		public int cntletter;   // 자음, 모음 수
+		public int cntletter;   // letter count
 		public char[] Date;
-		public char[] cletter;   // 자음
-		public char[] sletter;   // 모음
+		public char[] cletter;   // capital letters
+		public char[] sletter;   // small letters
 	}
 }
