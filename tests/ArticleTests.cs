@@ -4,7 +4,8 @@ using System.Text;
 using gldescript;
 using Xunit;
 
-// Jobs 6, 7 (one dictionary at a time), 9, 10 and 21 of shared/JOBS.md on the shipped sample.
+// Word list pages, searches in one dictionary at a time, synonym, antonym and phraseology
+// articles, and the dictionaries under them, on the shipped sample.
 public class ArticleTests : IClassFixture<DictlibFixture>
 {
 	readonly lib5.dictlib d;

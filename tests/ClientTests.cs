@@ -51,7 +51,7 @@ class Recorder : RealProxy
 	}
 }
 
-// Jobs 2, 3 and 5 of shared/JOBS.md: the client's lookup, phrase window and settings.
+// The client's lookup, phrase window and settings.
 [Collection("client")]
 public class ClientTests : IClassFixture<DictlibFixture>
 {
@@ -186,7 +186,7 @@ public class ClientTests : IClassFixture<DictlibFixture>
 		System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("xdotool", args) { UseShellExecute = false }).WaitForExit();
 	}
 
-	// Job 4: Ctrl held with C pressed twice, read from the X keyboard through stubs/winapi.cs.
+	// The hotkey: Ctrl held with C pressed twice, read from the X keyboard through stubs/winapi.cs.
 	[Fact]
 	public void CtrlWithCPressedTwiceIsIntercepted()
 	{

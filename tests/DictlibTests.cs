@@ -11,7 +11,8 @@ public class DictlibFixture : IDisposable
 	public void Dispose() { }
 }
 
-// Jobs 7, 8, 11-15 of shared/JOBS.md, through dictlib(path) on the shipped sample.
+// Searches, inflection pages, class codes, word forms, stress, transcription and the service
+// calls, through dictlib(path) on the shipped sample.
 public class DictlibTests : IClassFixture<DictlibFixture>
 {
 	readonly lib5.dictlib d;

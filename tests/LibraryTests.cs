@@ -5,7 +5,7 @@ using System.Linq;
 using System.Text;
 using Xunit;
 
-// Jobs 22-25 of shared/JOBS.md: the parts that need no dictionary files.
+// The parts that need no dictionary files.
 public class LibraryTests
 {
 	const string Abc = "АБВГҐДЕЄЖЗИІЇЙКЛМНОПРСТУФХЦЧШЩЮЯьабвгґдеєжзиіїйклмнопрстуфхцчшщюяь";

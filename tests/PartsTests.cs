@@ -6,7 +6,7 @@ using System.Reflection;
 using mfdb;
 using Xunit;
 
-// Jobs 16-20 of shared/JOBS.md: the classes under dictlib, on the shipped sample.
+// The classes under dictlib, on the shipped sample.
 public class PartsTests
 {
 	static readonly string D = Repo.Dictionary;

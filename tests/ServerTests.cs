@@ -8,7 +8,7 @@ using System.Xml;
 using gldescript;
 using Xunit;
 
-// Job 1 of shared/JOBS.md: servdictparam serves dictlib over .NET Remoting.
+// servdictparam serves dictlib over .NET Remoting.
 public class ServerTests
 {
 	[Fact]
