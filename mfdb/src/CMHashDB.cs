@@ -1,7 +1,7 @@
 /*
- * Keeps a hash database's buckets in memory: the constructor reads, for each of the HashSize buckets,
- * qty Int32 record pointers from offset HashPointer, and getPointer then returns them with no further
- * file access.
+ * Keeps a hash database's buckets in memory: the constructor reads, for each of the HashSize
+ * buckets, qty Int32 record pointers from offset HashPointer, and getPointer then returns them with
+ * no further file access.
  */
 using System.IO;
 

@@ -147,8 +147,8 @@ namespace mfdb
   		}
 
   		/// <summary>
-  		/// Returns only the first matching record whose Sign lacks flx_irareg. Unlike the file-based
-  		/// version, matches with it set are never written to flx.
+  		/// Returns only the first matching record whose Sign lacks flx_irareg. Unlike the
+  		/// file-based version, matches with it set are never written to flx.
   		/// </summary>
   		public override int SearchFlexOrf( ref PartClassInfo pc,
   							      PackedFlex[] flx )

@@ -379,7 +379,8 @@ lock (this) {
     				l = Reader.ReadUInt16();
     				if (flx[0].GrammarCode != l)
     				 	{
-    						// Skips FlagValue and Sign (5 bytes) of a record whose GrammarCode does not match.
+    						// Skips FlagValue and Sign (5 bytes) of a record whose GrammarCode does
+    						// not match.
     						Reader.BaseStream.Seek( 5,SeekOrigin.Current );
     						continue;
     						}

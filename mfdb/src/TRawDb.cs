@@ -18,8 +18,8 @@ namespace mfdb
 	public class CRawDB : CFHead
 	{
 		/// <summary>
-		/// Order table: iptr[i] is the offset, relative to DataOffset, of the record with order number
-		/// i. The file constructor fills it once.
+		/// Order table: iptr[i] is the offset, relative to DataOffset, of the record with order
+		/// number i. The file constructor fills it once.
 		/// </summary>
 		protected int[] iptr;
 
@@ -215,8 +215,8 @@ namespace mfdb
 			byte n;
 			lock (Reader)
 			{
-				// indx is an offset from DataOffset, not an order number. The Int32 length is skipped,
-				// and the flag byte must be 0 before the fields are read.
+				// indx is an offset from DataOffset, not an order number. The Int32 length is
+				// skipped, and the flag byte must be 0 before the fields are read.
 				Reader.BaseStream.Seek(fhead.DataOffset + indx, SeekOrigin.Begin);
 				Reader.ReadInt32();
 				n = Reader.ReadByte();

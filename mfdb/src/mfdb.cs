@@ -3,8 +3,8 @@
  * its header: fixed 32-bit fields, an optional type byte table, and paired small and capital
  * letter tables. It also provides case mapping and helpers for zero-terminated char arrays.
  * WordHashReader and CIhashMrph use fhead.HashSize with chash or lhash to pick a bucket, seek to
- * that bucket's HashPointer offset and scan its qty records. InMemoryWordHash and CMIhashMrph read every
- * bucket once in their constructors, drop hashptrs and then search arrays instead. All stream
+ * that bucket's HashPointer offset and scan its qty records. InMemoryWordHash and CMIhashMrph read
+ * every bucket once in their constructors, drop hashptrs and then search arrays instead. All stream
  * reads share one Reader position, so each seek and the reads after it happen under lock(this).
  */
 using System;
@@ -237,8 +237,8 @@ namespace mfdb
 		public virtual UInt16 GetNParameter(){ return fhead.qty;}
 		public virtual UInt16 GetNIndex(){ return fhead.index;}
 		/// <summary>
-		/// Maps n from 1 to 14 onto HashSize, DataOffset and Reserved03 through Reserved14, widened to
-		/// long; any other n, including 0, gives 0.
+		/// Maps n from 1 to 14 onto HashSize, DataOffset and Reserved03 through Reserved14, widened
+		/// to long; any other n, including 0, gives 0.
 		/// </summary>
 		public virtual long GetVar(byte n){
 			switch(n){
